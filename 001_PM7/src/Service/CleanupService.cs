@@ -1,0 +1,131 @@
+using PM7.Core;
+using PM7.ViewModel;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+
+namespace PM7.Service
+{
+    public class CleanupService : BaseManager
+    {
+        #region Constructor
+        public CleanupService()
+            : base()
+        {
+            ServiceKind = PM7.ViewModel.ServiceKinds.Cleanup;
+
+
+            TaskSummary.Caption = "Cleanup Files";
+            Image = "cleanup.png";
+        }
+        #endregion Constructor
+
+        #region Constants
+        const string PWM_COMPLETE_MESSAGE = "Cleanup Server Complete";
+        #endregion Constants
+
+        #region Implementation
+        #region Public methods
+        /// <summary>
+        /// Deletes the confirmation files of each record, then the document itself. A record is
+        /// deleted only when every confirmation file it lists is present.
+        /// </summary>
+        public override void Run()
+        {
+
+            TaskSummary.LogPath = Log.GetFullLogPath();
+
+            IsRunning = true;
+
+            ProcessSummary ps = new ProcessSummary();
+            TaskSummary.Summaries.Add(ps);
+
+            // Only non-system records with at least one process are counted. The summary total is
+            // this record count.
+            List<ManifestRecord> records = new List<ManifestRecord>();
+            foreach (ManifestRecord r in Manifest.ManifestRecords)
+            {
+                if (!r.IsSystemFile && r.ProcessList.Count > 0)
+                {
+                    records.Add(r);
+                }
+            }
+
+            ps.Initialize(records.Count);
+
+
+
+            Log.WriteStatus("Start cleanup files", false);
+
+            foreach (ManifestRecord r in records)
+            {
+
+                if (!r.IsSystemFile)
+                {
+                    string candidate = "";
+                    string skippedP = "";
+                    Log.WriteHeader("Delete confirm files", false);
+
+                    Log.LogDateTime(false);
+                    foreach (ProcessKind pk in r.ProcessList)
+                    {
+                        // This kind is excluded from both the existence check and the deletion, so
+                        // its file is never touched.
+                        if (pk == ProcessKind.DocumentConfirmToHero) continue;
+
+                        candidate += pk.ToString() + " ";
+                        if (!r.ProcessFileExists(pk))
+                        {
+                            string skf = "";
+                            r.TryGetProcessFileName(pk, out skf);
+                            skippedP += skf + "; ";
+                        }
+                    }
+
+                    Log.WriteMessage("Candidate", candidate, false);
+
+                    // A single missing file skips the whole record: nothing of it is deleted, and
+                    // it counts once as Skipped.
+                    if (!string.IsNullOrEmpty(skippedP))
+                    {
+                        Log.WriteMessage("Skipped", skippedP, false);
+                        Log.WriteLineBreak(false);
+                        ps.Increment(ProcessOutcome.Skipped);
+                    }
+                    else
+                    {
+                        bool hasError = false;
+                        foreach (ProcessKind pk in r.ProcessList)
+                        {
+                            if (pk == ProcessKind.DocumentConfirmToHero) continue;
+
+                            string p = "";
+                            r.TryGetProcessFileName(pk, out p);
+                            File.Delete(p);
+                            // Processed is counted per deleted confirmation file, not per record.
+                            ps.Increment(ProcessOutcome.Processed);
+                            Log.WriteMessage("Delete", p, false);
+                        }
+
+
+                        // The document goes last, after all its confirmation files are deleted.
+                        File.Delete(r.FilePath);
+                        Log.WriteMessage("Delete", r.FilePath, false);
+                        Log.WriteLineBreak(false);
+
+                    }
+                }
+            }
+            IsRunning = false;
+            LogProcessSummary(ps);
+            UpdateMessage(PWM_COMPLETE_MESSAGE);
+        }
+        #endregion Public methods
+
+        #endregion Implementation
+
+       
+    }
+}

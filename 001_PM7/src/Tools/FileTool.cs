@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+
+namespace PM7.Tools
+{
+    public static class FileTool
+    {
+        public static TextWriter CreateTextFile(string filePath)
+        {
+            if (String.IsNullOrEmpty(filePath))
+            {
+                return null;
+            }
+            
+            else if (!File.Exists(filePath))
+            {
+                if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                }
+
+                FileStream stream = File.Create(filePath);
+                stream.Close();
+
+                return File.AppendText(filePath);
+
+            }
+
+            else
+            {
+                return File.AppendText(filePath);
+            }
+        }
+
+        public static bool IsFileExist(string filePath)
+        {
+            return File.Exists(filePath);
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Windows;
+
+using PublishingManager5.MainForm;
+using PublishingManager5.Tool;
+
+namespace PublishingManager5
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+
+            // Must run first, because the manifest path used for the log files comes from these
+            // arguments.
+            PublishingManager5.ApplicationParameters.ReadApplicationParameters(e.Args);
+
+            PublishingManager5.Tool.LogTool Log = new Tool.LogTool();
+
+
+            // Setup Crash and log file
+           
+            Log.TryCreateLogFiles(ApplicationParameters.ManifestPath);
+
+            // Settings must be loaded before their config file path is logged below.
+            SetupManager.ReadingSettings();
+
+            Log.LogSettingFile(SetupManager.GetConfigFilePath());
+
+
+            // With no arguments only the email setup flag is set; StartupUri still opens
+            // MainWindow afterwards.
+            if (e.Args.Count() == 0)
+            {
+                ApplicationParameters.EmailSetupMode = true;
+                return;
+            }
+        }
+
+        private void ShowParameters(string[] args)
+        {
+
+            StringBuilder s = new StringBuilder();
+            s.AppendLine("This version is only for internal testing only.");
+            s.AppendLine(args.Count() + " parameters from main program.");
+
+            for (int i = 0; i < args.Count(); i++)
+                s.AppendLine("Arg " + i + ":" + args[i]);
+
+            MessageBox.Show(s.ToString(), "Parameters from main program");
+        }
+
+        private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
+        {
+            string t = e.Exception.Message.ToString() + System.Environment.NewLine + e.Exception.StackTrace;
+
+            MessageBox.Show(t, "Unexpected Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            // Marking it handled keeps the application running after the dialog instead of
+            // terminating.
+            e.Handled = true;
+        }
+    }
+}
