@@ -5,6 +5,10 @@ using System.Windows;
 
 using PublishingManager5.MainForm;
 using PublishingManager5.Tool;
+using PM7.Core;
+using PM7.Selnorix;
+using PublishingManager6;
+using ViewService = PM7.Service.ViewService;
 
 namespace PublishingManager5
 {
@@ -18,7 +22,7 @@ namespace PublishingManager5
 
             // Must run first, because the manifest path used for the log files comes from these
             // arguments.
-            PublishingManager5.ApplicationParameters.ReadApplicationParameters(e.Args);
+            ApplicationParameters.ReadApplicationParameters(e.Args);
 
             PublishingManager5.Tool.LogTool Log = new Tool.LogTool();
 
@@ -28,9 +32,14 @@ namespace PublishingManager5
             Log.TryCreateLogFiles(ApplicationParameters.ManifestPath);
 
             // Settings must be loaded before their config file path is logged below.
-            SetupManager.ReadingSettings();
+            SetupManager.TryReadingConfigFile();
 
             Log.LogSettingFile(SetupManager.GetConfigFilePath());
+
+            // One dialog service, asked for as IDialogService and as ViewService.
+            ViewService viewService = new ViewService();
+            ServiceLocator.Current.RegisterService<IDialogService>(viewService);
+            ServiceLocator.Current.RegisterService<ViewService>(viewService);
 
 
             // With no arguments only the email setup flag is set; StartupUri still opens

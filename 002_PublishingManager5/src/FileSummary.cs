@@ -1,3 +1,4 @@
+using PublishingManager6;
 namespace PublishingManager5
 {
     /// <summary>

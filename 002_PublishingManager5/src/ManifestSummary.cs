@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
-namespace PublishingManager5
+namespace PublishingManager6
 {
     /// <summary>
     /// Use to generate summary from the Manifest tasks
@@ -27,18 +27,18 @@ namespace PublishingManager5
             set { _SubHeader = value; }
         }
 
-        private ObservableCollection<SummaryReport> _Summaries;
+        private ObservableCollection<ProcessSummary> _Summaries;
 
         /// <summary>
-        /// List of SummaryReport for display on the window
+        /// List of ProcessSummary for display on the window
         /// </summary>
-        public ObservableCollection<SummaryReport> Summaries
+        public ObservableCollection<ProcessSummary> Summaries
         {
             // A struct's default value has a null field, so the collection is created on first
             // read; copies made before that read do not share it.
             get {
                 if (_Summaries == null) {
-                    _Summaries = new ObservableCollection<SummaryReport>();
+                    _Summaries = new ObservableCollection<ProcessSummary>();
                 }
                 return _Summaries; }
         }

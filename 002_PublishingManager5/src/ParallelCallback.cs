@@ -1,6 +1,6 @@
 using System;
 
-namespace PublishingManager5
+namespace Selnorix
 {
     /// <summary>
     /// Delivers progress callbacks from a ParallelProcess. TParameter must be a struct so it can be

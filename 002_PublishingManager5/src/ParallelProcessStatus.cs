@@ -1,4 +1,4 @@
-namespace PublishingManager5
+namespace Selnorix
 {
     /// <summary>
     /// This is a struct, so copies do not share state. The State getter writes _State only on the

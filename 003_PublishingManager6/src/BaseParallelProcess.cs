@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Selnorix;
+using PM7.Core;
 
 
 namespace PublishingManager6

@@ -7,6 +7,12 @@ using System.Net;
 using System.IO;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
+using PM7.ViewModel;
+using PM7.Core;
+using PM7.Tools;
+using Settings = PM7.Core.DefaultSettings;
+using LogManager = Selnorix.LogManager;
+using FileTool = Selnorix.FileTool;
 
 namespace PublishingManager6
 {
@@ -251,7 +257,7 @@ namespace PublishingManager6
             /// Log a message that we are going to pause until the quota expires
 
             string time_frequency = "hour.";
-            if (SetupManager.Settings.TimeFrequencey == TimeFrequency.Daily.ToString())
+            if (SetupManager.Settings.TimeFrequency == TimeFrequency.Daily)
             {
                 time_frequency = "day.";
             }
@@ -298,7 +304,7 @@ namespace PublishingManager6
 
             // Any setting other than Daily is treated as hourly here.
             int hoursIntoFuture = 1;
-            if(SetupManager.Settings.TimeFrequencey == TimeFrequency.Daily.ToString())
+            if(SetupManager.Settings.TimeFrequency == TimeFrequency.Daily)
             {
                 hoursIntoFuture = 24;
             }
@@ -316,7 +322,7 @@ namespace PublishingManager6
             TimeFrequency timeFrequency;
             int remaingQuota = SetupManager.Settings.RemaingQutoa;
             int emailQuota = SetupManager.Settings.EmailQuota;
-            string strTimeFrequency=SetupManager.Settings.TimeFrequencey;
+            string strTimeFrequency=SetupManager.Settings.TimeFrequency.ToString();
             // If the stored text is not a TimeFrequency name, timeFrequency keeps the enum's zero
             // value.
             Enum.TryParse(strTimeFrequency, out timeFrequency);

@@ -1,7 +1,9 @@
 using System;
 using System.Xml.XPath;
 using System.Security.Cryptography.X509Certificates;
-using SetupManager;
+using static PM7.Core.SetupManager;
+using PM7.Core;
+using Settings = PM7.Core.DefaultSettings;
 
 namespace PublishingManager6
 {

@@ -8,6 +8,12 @@ using System.Net;
 using System.Net.Mail;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
+using PM7.ViewModel;
+using PM7.Core;
+using PM7.Tools;
+using PM7.Selnorix;
+using Settings = PM7.Core.DefaultSettings;
+using FileTool = Selnorix.FileTool;
 
 namespace PublishingManager6
 {
@@ -250,7 +256,7 @@ namespace PublishingManager6
         private static TimeFrequency ParseTimeFrequency()
         {            
             TimeFrequency frequency = TimeFrequency.Hourly;
-            Enum.TryParse(SetupManager.Settings.TimeFrequencey, out frequency);            
+            Enum.TryParse(SetupManager.Settings.TimeFrequency.ToString(), out frequency);            
             return frequency;
         }
         //for the option of sending to additional account addressees
@@ -543,7 +549,7 @@ namespace PublishingManager6
                 SetupManager.Settings.EmailAddress = EmailAddress;
                 SetupManager.Settings.Password = _Password;
                 SetupManager.Settings.EmailBatch = EmailBatch;
-                SetupManager.Settings.TimeFrequencey = EmailFrequency.ToString();
+                SetupManager.Settings.TimeFrequency = EmailFrequency;
                 SetupManager.Settings.PausedSeconds = PausedSeconds;
                 SetupManager.Settings.EmailQuota = EmailQuota;
                 SetupManager.Settings.RemaingQutoa = EmailQuota;

@@ -1,7 +1,7 @@
 using Selnorix;
-using SelnorixLib.MVVM;
 using System.Windows;
 using System.ComponentModel;        // CancelEventArgs
+using PM7.ViewModel;
 
 
 namespace PublishingManager6

@@ -5,6 +5,10 @@ using System.Text;
 using System.IO;
 using std = System.Net;
 using Selnorix;
+using PM7.Core;
+using PM7.Tools;
+using Settings = PM7.Core.DefaultSettings;
+using LogManager = Selnorix.LogManager;
 
 
 namespace PublishingManager6

@@ -2,6 +2,7 @@ using System;
 using System.Xml.XPath;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
+using PM7.Core;
 
 namespace PublishingManager6
 {

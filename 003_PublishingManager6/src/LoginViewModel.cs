@@ -1,5 +1,8 @@
 using System.Linq;
 using Selnorix;
+using PM7.ViewModel;
+using PM7.Core;
+using Settings = PM7.Core.DefaultSettings;
 
 namespace PublishingManager6
 {

@@ -3,8 +3,10 @@ namespace PublishingManager6
 	#region using directives
 	
 	using Selnorix;
-	using Logic;
-	using SetupManager;
+	using PM7.Core;
+	using static PM7.Core.SetupManager;
+	using Settings = PM7.Core.DefaultSettings;
+	using LogManager = Selnorix.LogManager;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;

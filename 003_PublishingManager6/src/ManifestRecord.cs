@@ -4,6 +4,9 @@ using System.Linq;
 using System.Text;
 using Selnorix;
 using System.IO;
+using PM7.Core;
+using PM7.Tools;
+using FileTool = Selnorix.FileTool;
 
 namespace PublishingManager6
 {
@@ -293,6 +296,11 @@ namespace PublishingManager6
         }
 
         public bool IsFileRemoved { get; set; }
+
+        public bool HasAction(UploadAction action)
+        {
+            return this.Action == action;
+        }
 
         public bool IsSystemFile {
             get {

@@ -1,6 +1,7 @@
 using System;
 using Selnorix;
-using SelnorixLib.MVVM;
+using PM7.ViewModel;
+using PM7.Tools;
 
 namespace PublishingManager6
 {

@@ -5,6 +5,8 @@ using System.Collections;
 using Selnorix;
 using System.Windows.Controls;
 using System.Collections.Generic;
+using PM7.ViewModel;
+using PM7.Core;
 
 
 namespace PublishingManager6

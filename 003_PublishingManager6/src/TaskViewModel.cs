@@ -1,6 +1,8 @@
 using Selnorix;
 using System.Threading.Tasks;
 using System.Windows.Media;
+using PM7.ViewModel;
+using PM7.Tools;
 
 namespace PublishingManager6
 {

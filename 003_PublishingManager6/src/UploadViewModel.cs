@@ -9,6 +9,10 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Collections.ObjectModel;
+using PM7.ViewModel;
+using PM7.Core;
+using PM7.Selnorix;
+using LogManager = Selnorix.LogManager;
 
 namespace PublishingManager6
 {

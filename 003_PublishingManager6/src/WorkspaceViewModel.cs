@@ -1,15 +1,16 @@
 using Selnorix;
 using PublishingManager6;
-using SetupManager;
+using static PM7.Core.SetupManager;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.Entity;
-using System.Data.Entity.Infrastructure;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Documents;
+using PM7.ViewModel;
+using PM7.Core;
+using Settings = PM7.Core.DefaultSettings;
 
 namespace PublishingManager6
 {

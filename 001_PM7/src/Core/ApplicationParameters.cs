@@ -40,6 +40,11 @@ namespace PM7.Core
             }
         
         }
+        /// <summary>
+        /// Set by the start when it was given no arguments.
+        /// </summary>
+        public static bool EmailSetupMode { get; set; }
+
         public static string ManifestPath
         {
             set

@@ -1,7 +1,9 @@
-using PM7.DataModel;
 using PM7.Service;
 using PM7.ViewModel;
 using System;
+using PublishingManager6;
+using Selnorix;
+using ViewService = PM7.Service.ViewService;
 
 namespace PM7.Core
 {
@@ -149,7 +151,7 @@ namespace PM7.Core
 
 
 
-        protected void CreateConfirmFile(Core.ManifestRecord record, ProcessKind processKind)            
+        protected void CreateConfirmFile(ManifestRecord record, ProcessKind processKind)            
         {
             //Build the Confirmation File
             string confirmationPath = "";

@@ -12,6 +12,7 @@ using PM7.Tools;
 using System.IO;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using PublishingManager6;
 
 namespace PM7.Core
 {

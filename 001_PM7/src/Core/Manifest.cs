@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using PublishingManager6;
 
 namespace PM7.Core {
     public class Manifest : Object {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PublishingManager6;
 
 namespace PM7.Core
 {

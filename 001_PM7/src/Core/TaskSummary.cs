@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using PublishingManager6;
+using Selnorix;
 
 namespace PM7.Core
 {

@@ -3,6 +3,8 @@ using System;
 using System.Windows.Controls;
 using PM7.Views;
 using PM7.Core;
+using PublishingManager6;
+using WorkingStatusView = PublishingManager5.Views.UploadView;
 
 namespace PM7.Service
 {

@@ -6,9 +6,9 @@ using System.Text.RegularExpressions;
 
 namespace PM7.Tools
 {
-    public class EmailTool
+    public static class EmailTool
     {
-        public static List<String> ParseEmailList(String text)
+        public static List<String> ParseEmailList(this String text)
         {
             List<String> emailList = new  List<String>();
 
@@ -23,7 +23,7 @@ namespace PM7.Tools
             return emailList;
         }
 
-        public static bool IsValidEmail(string strIn)
+        public static bool IsValidEmail(this string strIn)
         {
             if (String.IsNullOrEmpty(strIn))
                 return false;

@@ -34,7 +34,7 @@ namespace PM7.Tools
             }
         }
 
-        public static bool IsFileExist(string filePath)
+        public static bool IsFileExist(this string filePath)
         {
             return File.Exists(filePath);
         }

@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 
 namespace PM7.Tools
 {
-    public class StringTool
+    public static class StringTool
     {
         //Encryption
         private const string encryptKey = "ENCRYPTION_KEY_PLACEHOLDER";
@@ -47,7 +47,7 @@ namespace PM7.Tools
             return text;
         }
 
-        public static string PuralString(int number, String word)
+        public static string PuralString(this int number, String word)
         {
             Dictionary<String, String> wordList = new Dictionary<string, string>(){
                 {"email", "emails"},
@@ -67,7 +67,7 @@ namespace PM7.Tools
             return number + " " + word;
         }
 
-        public static string SplitUpperCaseText(String text)
+        public static string SplitUpperCaseText(this String text)
         {
             String value = "";
 
@@ -85,7 +85,7 @@ namespace PM7.Tools
             return value.Trim();
         }
 
-        public static string SplitUpperCaseText<T>(T enumValue) where T : struct
+        public static string SplitUpperCaseText<T>(this T enumValue) where T : struct
         {
             String value = "";
 
@@ -235,7 +235,7 @@ namespace PM7.Tools
             return output;
         }
 
-        public static string ToMinutesAndSeconds(TimeSpan time)
+        public static string ToMinutesAndSeconds(this TimeSpan time)
         {
             String minuteLabel = "minute";
             String secondLabel = "second";

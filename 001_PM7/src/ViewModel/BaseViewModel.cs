@@ -48,5 +48,18 @@ namespace PM7.ViewModel
             return false;
         }
 
+        /// <summary>
+        /// The screen's title, which the workspace shows as its header when the screen is pushed.
+        /// </summary>
+        public string Caption
+        {
+            get { return GetCaption(); }
+        }
+
+        public virtual string GetCaption()
+        {
+            return "";
+        }
+
     }
 }

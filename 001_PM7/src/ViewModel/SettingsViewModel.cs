@@ -9,6 +9,8 @@ using PM7.Service;
 using PM7.Selnorix;
 using System.Diagnostics;
 using System.IO;
+using Selnorix;
+using WorkspaceViewModel = PublishingManager6.WorkspaceViewModel;
 
 namespace PM7.ViewModel
 {
@@ -326,12 +328,12 @@ namespace PM7.ViewModel
                 // The test mail goes from and to the configured address itself.
                 bool isSend = await manager.TryEmail(
 
-                  to: EmailAddress,
-                  from: EmailAddress,
+                  mailTo: EmailAddress,
+                  mailFrom: EmailAddress,
                   subject: Subject,
-                  mailMessage: Body,
-                  additonalRecipients: AdditionalRecipients,
-                  externalHTMLPath: ExternalHTMLPath);
+                  body: Body,
+                  cc: AdditionalRecipients,
+                  external_html: ExternalHTMLPath);
                 TestEmailMessage = manager.EmailMessage;
             }
             catch (Exception ex)
@@ -517,7 +519,7 @@ namespace PM7.ViewModel
             var toolService = ServiceLocator.Current.GetInstance<ViewService>();
 
             WorkspaceViewModel workspaceVM = toolService.GetMainViewModel();
-            workspaceVM.RunUploadTasks();
+            workspaceVM.PopView();
 
         }
 

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Net.Sockets;
 using System.Net;
 using System.Threading;
+using PM7.Tools;
 
 namespace PublishingManager5.Tool
 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using PM7.Tools;
 
 namespace PublishingManager5.Tool
 {

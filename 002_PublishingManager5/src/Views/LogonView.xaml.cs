@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using PublishingManager5.Classes;
 
 using MessageBox = System.Windows.MessageBox;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
+using PM7.Core;
 
 
 namespace PublishingManager5.Views

@@ -3,9 +3,6 @@ namespace PublishingManager5.Views
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using PublishingManager5.Common;
-    using PublishingManager5.Model;
-    using PublishingManager5.ViewModels;
 
     /// <summary>
     /// Interaction logic for UploadView.xaml

@@ -4,6 +4,8 @@ using System.IO;
 using System.Text;
 using std = System.Net;
 using PublishingManager6;
+using PM7.Core;
+using PM7.Tools;
 
 namespace Selnorix
 {

@@ -345,9 +345,9 @@ namespace Selnorix
         private void RunAsynchronous()
         {
             RunProcess iep = new RunProcess(RunProtected);
-            // A delegate BeginInvoke runs RunProtected on a thread-pool thread, and the callback
-            // runs RunCompleted once it finishes.
-            iep.BeginInvoke(new AsyncCallback(RunAsynchronousEnd), null);
+            // RunProtected runs on a thread-pool task, and the continuation runs RunCompleted once
+            // it finishes.
+            System.Threading.Tasks.Task.Run(() => iep()).ContinueWith(RunAsynchronousEnd);
         }
 
         private void RunAsynchronousEnd(IAsyncResult result)

@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using PublishingManager6;
-using SetupManager;
 using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;

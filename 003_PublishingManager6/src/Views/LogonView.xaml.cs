@@ -1,11 +1,10 @@
 using Selnorix;
 using Microsoft.Win32;
 using PublishingManager6;
-using SetupManager;
 using System.CodeDom.Compiler;
-using System.Data.Entity;
 using System.Windows;
 using System.Windows.Controls;
+using PM7.Core;
 
 
 

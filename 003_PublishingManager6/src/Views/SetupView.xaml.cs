@@ -1,5 +1,4 @@
 using PublishingManager6;
-using SetupManager;
 using System.CodeDom.Compiler;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,11 @@
+namespace PublishingManager6
+{
+    /// <summary>
+    /// The choices of a yes/no setting on the setup screen.
+    /// </summary>
+    public enum YesNoOptions
+    {
+        Yes,
+        No
+    }
+}
