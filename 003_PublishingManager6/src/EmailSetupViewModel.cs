@@ -533,8 +533,8 @@ namespace PublishingManager6
         }
 
         /// <summary>
-        /// parameter must not be null, because ToString is called on it below. The port is written
-        /// through SetupHelper before validation, so it is stored even when CheckFields fails.
+        /// The port is written through SetupHelper before validation, so it is stored even when
+        /// CheckFields fails.
         /// </summary>
         private void Save(object parameter)
         {
@@ -554,6 +554,7 @@ namespace PublishingManager6
                 SetupManager.Settings.EmailQuota = EmailQuota;
                 SetupManager.Settings.RemaingQutoa = EmailQuota;
 
+                SetupManager.Settings.ReplyMode = ReplytoValue;
                 SetupManager.Settings.ReplyTo = ReplyTo;
                 SetupManager.Settings.CCMode = CCModeValue;
                 SetupManager.Settings.AdditionalRecipients = AdditionalRecipients;
@@ -583,10 +584,10 @@ namespace PublishingManager6
                     Workspace.PopView();
                 }
             }
-            // Only a parameter that parses as false stops here. Any other value, including text
-            // that is not a boolean, goes on to the key-by-key writes.
+            // Only a parameter that parses as false stops here. Any other value, including null
+            // or text that is not a boolean, goes on to the key-by-key writes.
             bool testMail = false;
-            if (bool.TryParse(parameter.ToString(), out testMail))
+            if (bool.TryParse(Convert.ToString(parameter), out testMail))
             {
                 if (testMail == false)
                 {
@@ -600,8 +601,8 @@ namespace PublishingManager6
             if (CheckFields())
             {
                 // Keys here are partly Settings constants and partly literal names such as
-                // "TimeFrequency" and "CCMode". The literals must match whatever reads these
-                // values back.
+                // "CCMode". The literals must match whatever reads these values back. The view was
+                // already left above, so it is not popped again here.
                 SetupManager.SetupHelper.SetValue(Settings.SMTP, _SMTPServer);
                 SetupManager.SetupHelper.SetValue(Settings.SMTPPort, _SMTPPort.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.EmailAddress, _EmailAddress);
@@ -614,13 +615,11 @@ namespace PublishingManager6
                 SetupManager.SetupHelper.SetValue(Settings.SMTPAuthorization, _SMTPAuthorization.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.EmailBatch, _EmailBatch.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.PausedSeconds, _PausedSeconds.ToString());
-                SetupManager.SetupHelper.SetValue("TimeFrequency", _EmailFrequency.ToString());
+                SetupManager.SetupHelper.SetValue(Settings.TimeFrequencey, _EmailFrequency.ToString());
                 SetupManager.SetupHelper.SetValue("EmailQuota", _EmailQuota.ToString());
                 SetupManager.SetupHelper.SetValue("ReplyMode", ReplytoValue.ToString());
                 SetupManager.SetupHelper.SetValue("CCMode", CCModeValue.ToString());
                 SetupManager.SetupHelper.SetValue("ExternalHTMLPath", ExternalHTMLPath);
-
-                Workspace.PopView();
             }
         }
 

@@ -560,8 +560,8 @@ namespace PublishingManager6
 
         void SetupEmail(object parameter)
         {
-            // Unlike the other pushed views, this view is not given the Workspace.
             EmailSetupViewModel view = new EmailSetupViewModel();
+            view.Workspace = Workspace;
             Workspace.PushView(view);
         }
 

@@ -53,8 +53,16 @@ namespace PM7.Core
         #endregion Public property
 
         #region ConfigFilePath Methods
+        /// <summary>
+        /// The file in the folder given by settings=, else the one in the local application data
+        /// folder.
+        /// </summary>
         public static string GetConfigFilePath()
         {
+            if (string.IsNullOrEmpty(ManifestSettingFilePath))
+            {
+                return LocalConfigFilePath;
+            }
             return ManifestSettingFilePath;
         }
         #endregion ConfigFilePath Methods
@@ -157,24 +165,24 @@ namespace PM7.Core
         #region Setting file operation
         /// <summary>
         /// Settings is replaced with a new instance before anything else. After a failed read it
-        /// holds that empty instance, not the earlier settings. An empty ManifestSettingFilePath
-        /// makes the create step fail silently and the File.Exists check return false. Any
-        /// exception from LoadFromFile is caught and reported only as false.
+        /// holds that empty instance, not the earlier settings. A file that cannot be created makes
+        /// the create step fail silently and the File.Exists check return false. Any exception
+        /// from LoadFromFile is caught and reported only as false.
         /// </summary>
         public static bool TryReadingConfigFile()
         {
             Settings = new SettingsViewModel();
-            CreateSettingFileIfNotExist(ManifestSettingFilePath);
+            CreateSettingFileIfNotExist(GetConfigFilePath());
             // Creation swallows its own errors, so this check is the only way to tell whether a
             // file is there to load.
-            if (!File.Exists(ManifestSettingFilePath))
+            if (!File.Exists(GetConfigFilePath()))
             {
                 return false;
             }
             try
             {
-                Settings.SettingFilePath = ManifestSettingFilePath;
-                Settings.LoadFromFile(ManifestSettingFilePath);
+                Settings.SettingFilePath = GetConfigFilePath();
+                Settings.LoadFromFile(GetConfigFilePath());
                 return true;
             }
             catch (Exception ex)
@@ -199,7 +207,7 @@ namespace PM7.Core
                     _Default_Settings = new Dictionary<DefaultSettings, string>();
 
                     _Default_Settings.Add(DefaultSettings.AdditionalRecipients, "");
-                    _Default_Settings.Add(DefaultSettings.AutomaticallyCloseProgram, "");
+                    _Default_Settings.Add(DefaultSettings.AutomaticallyCloseProgram, "False");
                     _Default_Settings.Add(DefaultSettings.BackupUpload, "False");
                     _Default_Settings.Add(DefaultSettings.Body, "");
                     _Default_Settings.Add(DefaultSettings.CCMode, "CC to additional recipients");

@@ -5,7 +5,7 @@ namespace PM7.Core
 {
     public class XMLSetupHelper : ISetupHelper
     {
-        public string ConfigFilePath { get { return SetupManager.LocalConfigFilePath; } }
+        public string ConfigFilePath { get { return SetupManager.GetConfigFilePath(); } }
 
         public T Load<T>(string name)
         {

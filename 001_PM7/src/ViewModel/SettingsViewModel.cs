@@ -501,6 +501,10 @@ namespace PM7.ViewModel
 
            SetValue(DefaultSettings.BackupUpload, BackupUploadedFiles.ToString(), filePath);
 
+           SetValue(DefaultSettings.FTPNewConnection, KeepFTPConnection.ToString(), filePath);
+
+           SetValue(DefaultSettings.AutomaticallyCloseProgram, AutomaticallyCloseProgram.ToString(), filePath);
+
 
         }
 
@@ -653,7 +657,7 @@ namespace PM7.ViewModel
             // which the test-email check rejects.
             Port = Load<int>(DefaultSettings.SMTPPort, 25, filePath);
             EmailAddress = Load<string>(DefaultSettings.EmailAddress, "", filePath);
-            Password =StringTool.DecryptString(Load<string>(DefaultSettings.Password, "", filePath));
+            Password = Load<string>(DefaultSettings.Password, "", filePath);
 
             // Falls back to the address for login in memory only. It reaches the file on the next
             // SaveToFile.
@@ -662,9 +666,16 @@ namespace PM7.ViewModel
                 SMTPUsername = EmailAddress;
             }
 
+            // The program holds the password encrypted, as the screens save it and its readers
+            // decrypt it. One written by hand in plain text is encrypted here and stored so.
             if (!IsEncrypted(Password))
             {
+                Password = StringTool.EncryptData(Password);
                 SetValue(DefaultSettings.Password, StringTool.EncryptData(Password), filePath);
+            }
+            else
+            {
+                Password = StringTool.DecryptString(Password);
             }
             SMTPAuthorization = Load<bool>(DefaultSettings.SMTPAuthorization, true, filePath);
             EnableSSL = Load<bool>(DefaultSettings.SSL, true, filePath);
@@ -703,6 +714,10 @@ namespace PM7.ViewModel
             StartPaused = Load<bool>(DefaultSettings.StartPaused, false, filePath);
 
             BackupUploadedFiles = Load<bool>(DefaultSettings.BackupUpload, false, filePath);
+
+            KeepFTPConnection = Load<bool>(DefaultSettings.FTPNewConnection, false, filePath);
+
+            AutomaticallyCloseProgram = Load<bool>(DefaultSettings.AutomaticallyCloseProgram, false, filePath);
 
             DisableEmail = Load<bool>(DefaultSettings.DisableEmail, false, filePath);
 
