@@ -21,6 +21,24 @@ namespace PublishingManager.Tests
             return File(name);
         }
 
+        /// <summary>
+        /// Writes a document of this folder and returns its revision 4 manifest record, whose path
+        /// starts with $ROOT.
+        /// </summary>
+        public string Document(string action, string mailTo, string fileName)
+        {
+            string text = "Content of " + fileName;
+            Write(fileName, text);
+            return action + "|" + mailTo + "|||||pdf|RCN7|12|Statement|{SC-7}|" + fileName +
+                "|2024-01-02|10:00:00|" + text.Length + "|2024-01-02|09:00:00|4|$ROOT/" + fileName;
+        }
+
+        /// <summary>Writes System.Manifest.txt from its header and record lines.</summary>
+        public string Manifest(params string[] lines)
+        {
+            return Write("System.Manifest.txt", string.Join(Environment.NewLine, lines) + Environment.NewLine);
+        }
+
         /// <summary>Starts as the launcher does: arguments read, settings file in this folder.</summary>
         public void Start(params string[] args)
         {

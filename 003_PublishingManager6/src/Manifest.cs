@@ -123,7 +123,9 @@ namespace PublishingManager6
       {
         if (_Log == null)
         {
+          // Opened before its first write, in the manifest's Log folder.
           _Log = new LogManager();
+          _Log.Open(ApplicationParameters.LogPath, ApplicationParameters.AppStartTime + " Manifest");
         }
         return _Log;
       }

@@ -136,6 +136,12 @@ namespace PublishingManager6
                             _ProcessList.Add(ProcessKind.DocumentSendByEmail);
                         }
 
+                        // If Required PMW
+                        if (this.HasAction(UploadAction.PMW))
+                        {
+                            _ProcessList.Add(ProcessKind.DocumentUploadPMW);
+                        }
+
                         // If Process Required 
                         // File must Removed Because the process are finished
                         if (_ProcessList.Count() > 0)
@@ -311,7 +317,7 @@ namespace PublishingManager6
         public string GetExtensionFilePath(string extensionPrefix)
         {
             // Example: prefix "X" and "C:\in\a.pdf" give "C:\in\X.a.pdf.TXT".
-            string fileName = Path.GetDirectoryName(this.FilePath) + "\\" +  extensionPrefix + "." + Path.GetFileName(this.FilePath) + ".TXT";
+            string fileName = Path.Combine(Path.GetDirectoryName(this.FilePath), extensionPrefix + "." + Path.GetFileName(this.FilePath) + ".TXT");
             return fileName; 
         }
 
@@ -323,6 +329,8 @@ namespace PublishingManager6
                     return ApplicationParameters.HeroCompleteFilePrefix;
                 case ProcessKind.DocumentSendByEmail:
                     return ApplicationParameters.EmailCompleteFilePrefix;
+                case ProcessKind.DocumentUploadPMW:
+                    return ApplicationParameters.PMWCompleteFilePrefix;
                 default:
                     // Steps without a prefix have no marker file, so TryGetProcessFileName returns
                     // false for them.

@@ -97,7 +97,9 @@ namespace PM7.Core {
         public LogManager Log {
             get {
                 if (_Log == null) {
+                    // Opened before its first write, in the manifest's Log folder.
                     _Log = new LogManager();
+                    _Log.Open(ApplicationParameters.LogPath, ApplicationParameters.AppStartTime + " Manifest");
                 }
 
                 return _Log;
