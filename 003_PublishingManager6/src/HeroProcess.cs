@@ -99,7 +99,7 @@ namespace PublishingManager6
                         }
 
                         //Cleanup the ones that were proccessed
-                        RemoveProcessedFiles();
+                        Manifest.Cleanup.Run();
                     }
 
                     bool validMDB3Session = HeroManager.OpenSession(this);
@@ -115,7 +115,7 @@ namespace PublishingManager6
                         }
 
                         //Cleanup the ones that were processed
-                        RemoveProcessedFiles();
+                        Manifest.Cleanup.Run();
                     }
                 }
 

@@ -117,6 +117,25 @@ namespace PublishingManager6
         _UploadTaskDefinition = value;
       }
     }
+    PM7.Service.CleanupService _Cleanup;
+    /// <summary>
+    /// The removal of processed documents from these records: 001's CleanupService, which checks
+    /// the marker of every kind a record requires. One serves the whole run, so it writes one log.
+    /// </summary>
+    public PM7.Service.CleanupService Cleanup
+    {
+      get
+      {
+        if (_Cleanup == null)
+        {
+          _Cleanup = new PM7.Service.CleanupService();
+          _Cleanup.Manifest = new PM7.Core.Manifest();
+          _Cleanup.Manifest.ManifestRecords = ManifestRecords;
+        }
+        return _Cleanup;
+      }
+    }
+
     public LogManager Log
     {
       get

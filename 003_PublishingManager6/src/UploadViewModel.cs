@@ -13,13 +13,14 @@ using PM7.ViewModel;
 using PM7.Core;
 using PM7.Selnorix;
 using LogManager = Selnorix.LogManager;
+using PM7.Service;
 
 namespace PublishingManager6
 {
     /// <summary>
-    /// Drives one publishing run: it reads the manifest, starts the Hero upload task and the e-mail
-    /// task when the manifest has records for them, and on close deletes source files whose
-    /// processing has been confirmed.
+    /// Drives one publishing run: it reads the manifest, starts the Hero upload task, the e-mail
+    /// task and the PMW task when the manifest has records for them, and on close deletes source
+    /// files whose processing has been confirmed.
     /// </summary>
     public class UploadViewModel : BaseViewModel
     {
@@ -119,6 +120,23 @@ namespace PublishingManager6
             }
         }
        
+        PMWService _PMW;
+        public PMWService PMW
+        {
+            get
+            {
+                if (_PMW == null)
+                {
+                    // The PMW task reads the same records as Hero and Email, through 001's
+                    // manifest.
+                    _PMW = new PMWService();
+                    _PMW.Manifest = new PM7.Core.Manifest();
+                    _PMW.Manifest.ManifestRecords = this.Manifest.ManifestRecords;
+                }
+                return _PMW;
+            }
+        }
+
         LogManager _MainLog;
         public LogManager MainLog
         {
@@ -190,6 +208,15 @@ namespace PublishingManager6
                     Tasks.Add(Email);
                     Email.CompelteAction = CheckAllThreadComplete;
                     Email.Run();
+                }
+                if (Manifest.HasRecords(ProcessKind.DocumentUploadPMW))
+                {
+                    MainLog.WriteStatus("PMW Start", false);
+                    Tasks.Add(PMW);
+                    // The PMW service runs to its end on a worker thread, then reports back as
+                    // the other tasks do.
+                    await Task.Run(() => PMW.Run());
+                    CheckAllThreadComplete(ParallelProcessState.Completed);
                 }
             }
             else
@@ -680,13 +707,13 @@ namespace PublishingManager6
         }
 
         /// <summary>
-        /// Runs the file removal off the UI thread, logs the close and then ends the process with
-        /// exit code 0.
+        /// Runs the file removal (the manifest's Cleanup) off the UI thread, logs the close and then
+        /// ends the process with exit code 0.
         /// </summary>
         async void RunRemove()
         {
             MainLog.WriteStatus("Remove Documents Start", false);
-            int removed = await RemoveProcessedFileAsync();
+            await Task.Run(() => Manifest.Cleanup.Run());
             MainLog.WriteStatus("Program Closed", false);
             Environment.Exit(0);
         

@@ -4,10 +4,11 @@ using System;
 using PublishingManager6;
 using Selnorix;
 using ViewService = PM7.Service.ViewService;
+using System.Threading.Tasks;
 
 namespace PM7.Core
 {
-    public class BaseManager : BaseViewModel
+    public class BaseManager : BaseViewModel, IViewModelState
     {
         public string Image { get; set; }
 
@@ -136,13 +137,57 @@ namespace PM7.Core
             if (task != null)
             {
                 ViewService _ViewService = Selnorix.ServiceLocator.Current.GetInstance<ViewService>();
-                _ViewService.ChangeView(task.TaskSummary);
+                _ViewService.ChangeView(task);
             }
+        }
+
+        /// <summary>
+        /// The summary's caption heads the screen that shows the task's summary.
+        /// </summary>
+        public override string GetCaption()
+        {
+            return TaskSummary.Caption;
         }
 
         protected virtual void Startup_Log()
         {  
         }
+
+        /// <summary>
+        /// Complete once it has run: a run adds its summary and ends with IsRunning false.
+        /// </summary>
+        public override bool IsProcessComplete()
+        {
+            return !IsRunning && TaskSummary.Summaries.Count > 0;
+        }
+
+        #region IViewModelState
+        public void LogCloseProgram()
+        {
+            Log.WriteStatus("Program Closed", false);
+        }
+
+        public bool IsParallelProcessRunning()
+        {
+            return IsRunning;
+        }
+
+        /// <summary>
+        /// A service runs to its end; it has nothing to pause, resume or cancel.
+        /// </summary>
+        public void PauseProcess()
+        {
+        }
+
+        public void ResumeProcess()
+        {
+        }
+
+        public Task CancelProcessAsync()
+        {
+            return Task.CompletedTask;
+        }
+        #endregion
 
         public virtual void Run()
         {

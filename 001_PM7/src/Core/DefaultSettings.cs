@@ -35,6 +35,10 @@ namespace PM7.Core
         Subject,
         TimeFrequencey,
         WindowState,
-        DisableEmail
+        DisableEmail,
+        UserAuthorizeURL,
+        FileAuthorizeURL,
+        UploadUrlBase,
+        PMWDocumentURL
     }
 }

@@ -236,6 +236,10 @@ namespace PM7.Core
                     _Default_Settings.Add(DefaultSettings.TimeFrequencey, "Hourly");
                     _Default_Settings.Add(DefaultSettings.WindowState, "Normal");
                     _Default_Settings.Add(DefaultSettings.DisableEmail, "False");
+                    _Default_Settings.Add(DefaultSettings.UserAuthorizeURL, "http://upload.example/UP/tokenrequest.mvc");
+                    _Default_Settings.Add(DefaultSettings.FileAuthorizeURL, "http://upload.example/UP/uploadrequest.mvc");
+                    _Default_Settings.Add(DefaultSettings.UploadUrlBase, "ftp://upload.example/www");
+                    _Default_Settings.Add(DefaultSettings.PMWDocumentURL, "https://api.connect.mypmw.com/documents/raw");
                 }
                 return _Default_Settings;
             }

@@ -72,9 +72,9 @@ namespace PM7.Service
                     Log.LogDateTime(false);
                     foreach (ProcessKind pk in r.ProcessList)
                     {
-                        // This kind is excluded from both the existence check and the deletion, so
-                        // its file is never touched.
-                        if (pk == ProcessKind.DocumentConfirmToHero) continue;
+                        // These kinds have no marker of their own, so they are excluded from both
+                        // the existence check and the deletion.
+                        if (pk == ProcessKind.DocumentConfirmToHero || pk == ProcessKind.DocumentRemove) continue;
 
                         candidate += pk.ToString() + " ";
                         if (!r.ProcessFileExists(pk))
@@ -100,7 +100,7 @@ namespace PM7.Service
                         bool hasError = false;
                         foreach (ProcessKind pk in r.ProcessList)
                         {
-                            if (pk == ProcessKind.DocumentConfirmToHero) continue;
+                            if (pk == ProcessKind.DocumentConfirmToHero || pk == ProcessKind.DocumentRemove) continue;
 
                             string p = "";
                             r.TryGetProcessFileName(pk, out p);
@@ -113,6 +113,7 @@ namespace PM7.Service
 
                         // The document goes last, after all its confirmation files are deleted.
                         File.Delete(r.FilePath);
+                        r.IsFileRemoved = true;
                         Log.WriteMessage("Delete", r.FilePath, false);
                         Log.WriteLineBreak(false);
 

@@ -20,7 +20,7 @@ namespace PM7.Service
         private String _Tester = "tester@mail.example";
         private String _TestToken = "YOUR_PMW_TOKEN";
         
-        private String _DocumentURL = "https://api.connect.mypmw.com/documents/raw"; 
+        private String _DocumentURL = SetupManager.SetupHelper.Load<String, DefaultSettings>(DefaultSettings.PMWDocumentURL, "https://api.connect.mypmw.com/documents/raw");
 
         private ProcessKind _Kind = ProcessKind.DocumentUploadPMW;
         
@@ -73,6 +73,8 @@ namespace PM7.Service
 
                 LogProcessSummary(summary);
 
+                IsRunning = false;
+
                 return;
             }
 
@@ -84,6 +86,8 @@ namespace PM7.Service
                 Log.WriteMessage("Error", statusMessage,false);
 
                 LogProcessSummary(summary);
+
+                IsRunning = false;
 
                 return;
             }

@@ -16,35 +16,30 @@ namespace PM7.Service
 
         public void ChangeView(Object parameters)
         {
+            // The window has one navigation, the workspace's: a task's summary and the settings are
+            // pushed on it, where the window shows them as SummaryView and EmailSetupView, and the
+            // upload view is the one they go back to.
             if (parameters is BaseManager)
             {
 
                 BaseManager service = parameters as BaseManager;
-                SummaryView view = new SummaryView();
-
-                view.DataContext = service;
-
-                _MainContainer.Content = view;
+                _MainViewModel.PushView(service);
                 return;
 
             }
 
             if (parameters is UploadViewModel)
             {
-                _MainContainer.Content = _MainView;
+                _MainViewModel.PopView();
 
                 return;
             }
 
             if (parameters is SettingsViewModel)
             {
-                EmailSetupView settingsView = new EmailSetupView();
-
                 SettingsViewModel settingsModel = parameters as SettingsViewModel;
 
-                settingsView.DataContext = settingsModel;
-
-                _MainContainer.Content = settingsView;
+                _MainViewModel.PushView(settingsModel);
             }
 
 
