@@ -42,6 +42,8 @@ namespace PublishingManager.Tests
         /// <summary>Starts as the launcher does: arguments read, settings file in this folder.</summary>
         public void Start(params string[] args)
         {
+            // Without a synchronization context a process runs to its end on the test's thread.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             ApplicationParameters._Parameters = null;
             ApplicationParameters.ReadApplicationParameters(args);
             if (string.IsNullOrEmpty(ApplicationParameters.SettingPath))
