@@ -1,6 +1,10 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
+using PM7.Core;
+using PM7.Selnorix;
 using PublishingManager6;
+using ViewService = PM7.Service.ViewService;
 
 namespace PublishingManager5.MainForm
 {
@@ -15,6 +19,16 @@ namespace PublishingManager5.MainForm
         {
             InitializeComponent();
             DataContext = _Workspace;
+
+            // The window starts in the state the settings hold.
+            WindowState state;
+            if (Enum.TryParse(SetupManager.Settings.WindowState, out state))
+            {
+                WindowState = state;
+            }
+
+            // The dialog service navigates through the same workspace.
+            ServiceLocator.Current.GetInstance<ViewService>().RegisterMainViewModel(_Workspace);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using PM7.Selnorix;
+using PM7.Service;
 
 
 namespace PM7.Views
@@ -13,6 +15,15 @@ namespace PM7.Views
         {
             // Builds the Header text and Log button from XAML; no other setup happens here.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Goes back to the upload view through the dialog service's navigation.
+        /// </summary>
+        private void Back_Click(object sender, RoutedEventArgs e)
+        {
+            ViewService viewService = ServiceLocator.Current.GetInstance<ViewService>();
+            viewService.ChangeView(viewService.GetMainViewModel().UploadViewModel);
         }
 
         private void ItemsControl_Loaded(object sender, RoutedEventArgs e)

@@ -30,12 +30,5 @@ namespace PublishingManager5.Views
         {
             this.Status.Text = "Pause";
         }
-
-        private void CloseButton_Click(object sender, RoutedEventArgs e)
-        {
-            // Ends the process at once with exit code 0, bypassing normal WPF shutdown and window
-            // closing events.
-            System.Environment.Exit(0);
-        }
     }
 }
