@@ -19,9 +19,11 @@ namespace PublishingManager6
         private const int _MaxFileUploadRetry = 3;
         private const string FTPUsername = "FTP_USERNAME";
         private const string FTPPassword = "FTP_PASSWORD";
-        public const string UserAuthorizeURL = "http://upload.example/UP/tokenrequest.mvc";
-        public const string FileAuthorizeURL = "http://upload.example/UP/uploadrequest.mvc";
-        public const string UploadUrlBase = "ftp://upload.example/www"; 
+        // The server's addresses come from the settings file, where a run here points them at
+        // this machine.
+        public static string UserAuthorizeURL { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.UserAuthorizeURL, "http://upload.example/UP/tokenrequest.mvc"); } }
+        public static string FileAuthorizeURL { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.FileAuthorizeURL, "http://upload.example/UP/uploadrequest.mvc"); } }
+        public static string UploadUrlBase { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.UploadUrlBase, "ftp://upload.example/www"); } }
 
         private BaseParallelProcess _Process;
         private string _HeroUserName;
@@ -298,6 +300,11 @@ namespace PublishingManager6
                                     Process.Log.WriteStatus("Skip HTTP Connection");
                                     return false;
                             }
+                        }
+                        else
+                        {
+                            // An answer that does not parse counts as a try, so the tries run out.
+                            CalculateRetry();
                         }
                     }
                     else

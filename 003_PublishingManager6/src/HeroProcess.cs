@@ -143,9 +143,9 @@ namespace PublishingManager6
             Log.WriteLineBreak(true);
             Log.WriteHeader("Hero Settings", true);
             Log.WriteMessage("Process User Name", HeroUserName, true);
-            Log.WriteMessage("Process Request URL", "http://portal.example/UP/tokenrequest.mvc", true);
-            Log.WriteMessage("File Request URL", "http://portal.example/UP/uploadrequest.mvc", true);
-            Log.WriteMessage("File Transfer URL", "ftp://portal.example/www", true);
+            Log.WriteMessage("Process Request URL", HeroManager.UserAuthorizeURL, true);
+            Log.WriteMessage("File Request URL", HeroManager.FileAuthorizeURL, true);
+            Log.WriteMessage("File Transfer URL", HeroManager.UploadUrlBase, true);
             Log.WriteLineBreak(true);
         }
     }
