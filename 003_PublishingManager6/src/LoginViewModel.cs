@@ -111,6 +111,7 @@ namespace PublishingManager6
 		public UploadViewModel UploadViewModel { 
 			get{ if (_UploadViewModel == null) {
 					_UploadViewModel = new UploadViewModel();
+					_UploadViewModel.Workspace = Workspace;
 				}
 			return _UploadViewModel;
 			}

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using PM7.ViewModel;
 
 namespace PublishingManager6
 {
@@ -7,29 +6,12 @@ namespace PublishingManager6
     /// The tile shown while the manifest is read; it stops with the error when the reading fails.
     /// It has no process of its own, so closing has nothing to pause, cancel or log for it.
     /// </summary>
-    public class ManifestViewModel : BaseViewModel, IViewModelState
+    public class ManifestViewModel : TileViewModel, IViewModelState
     {
-        string _TaskStatus = Selnorix.TaskStatus.Processing.ToString();
-        string _Message = ApplicationConstant.ManifestInProcess;
-
-        public string TaskStatus
+        public ManifestViewModel()
         {
-            get { return _TaskStatus; }
-            set
-            {
-                _TaskStatus = value;
-                RaisePropertyChanged();
-            }
-        }
-
-        public string Message
-        {
-            get { return _Message; }
-            set
-            {
-                _Message = value;
-                RaisePropertyChanged();
-            }
+            TaskStatus = Selnorix.TaskStatus.Processing.ToString();
+            Message = ApplicationConstant.ManifestInProcess;
         }
 
         public override string GetCaption()

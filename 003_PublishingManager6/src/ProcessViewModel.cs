@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using PM7.Tools;
-using PM7.ViewModel;
 using Selnorix;
 
 namespace PublishingManager6
@@ -10,11 +9,9 @@ namespace PublishingManager6
     /// A task tile on the upload screen. It runs one process on the shared manifest, shows the
     /// progress the process reports and calls CompelteAction with the state the process ends in.
     /// </summary>
-    public abstract class ProcessViewModel : BaseViewModel, IViewModelState
+    public abstract class ProcessViewModel : TileViewModel, IViewModelState
     {
         string _Label;
-        string _TaskStatus;
-        string _Message;
         string _ProgressText;
         int _CompletePercentage;
 
@@ -33,26 +30,6 @@ namespace PublishingManager6
             set
             {
                 _Label = value;
-                RaisePropertyChanged();
-            }
-        }
-
-        public string TaskStatus
-        {
-            get { return _TaskStatus; }
-            set
-            {
-                _TaskStatus = value;
-                RaisePropertyChanged();
-            }
-        }
-
-        public string Message
-        {
-            get { return _Message; }
-            set
-            {
-                _Message = value;
                 RaisePropertyChanged();
             }
         }
