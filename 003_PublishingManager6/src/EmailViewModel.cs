@@ -13,7 +13,6 @@ namespace PublishingManager6
                 if (_EmailProcess == null)
                 {
                     _EmailProcess = new EmailProcess();
-                    _EmailProcess.Manifest = Manifest;
                 }
                 return _EmailProcess;
             }

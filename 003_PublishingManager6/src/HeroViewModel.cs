@@ -13,7 +13,6 @@ namespace PublishingManager6
                 if (_HeroProcess == null)
                 {
                     _HeroProcess = new HeroProcess();
-                    _HeroProcess.Manifest = Manifest;
                 }
                 return _HeroProcess;
             }
