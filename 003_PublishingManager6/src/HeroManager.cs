@@ -20,10 +20,10 @@ namespace PublishingManager6
         private const string FTPUsername = "FTP_USERNAME";
         private const string FTPPassword = "FTP_PASSWORD";
         // The server's addresses come from the settings file, where a run here points them at
-        // this machine.
-        public static string UserAuthorizeURL { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.UserAuthorizeURL, "http://upload.example/UP/tokenrequest.mvc"); } }
-        public static string FileAuthorizeURL { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.FileAuthorizeURL, "http://upload.example/UP/uploadrequest.mvc"); } }
-        public static string UploadUrlBase { get { return SetupManager.SetupHelper.Load<string, Settings>(Settings.UploadUrlBase, "ftp://upload.example/www"); } }
+        // this machine. They are read once, when the manager is made for a run.
+        public readonly string UserAuthorizeURL = SetupManager.SetupHelper.Load<string, Settings>(Settings.UserAuthorizeURL, "http://upload.example/UP/tokenrequest.mvc");
+        public readonly string FileAuthorizeURL = SetupManager.SetupHelper.Load<string, Settings>(Settings.FileAuthorizeURL, "http://upload.example/UP/uploadrequest.mvc");
+        public readonly string UploadUrlBase = SetupManager.SetupHelper.Load<string, Settings>(Settings.UploadUrlBase, "ftp://upload.example/www");
 
         private BaseParallelProcess _Process;
         private string _HeroUserName;
