@@ -35,6 +35,12 @@ namespace PublishingManager.Tests
             return upload;
         }
 
+        /// <summary>An SMTP server on a free port of this machine.</summary>
+        static SimpleSmtpServer Smtp()
+        {
+            return Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build();
+        }
+
         static string Log(TestFolder folder)
         {
             return File.ReadAllText(Directory.GetFiles(folder.File("Log"), "* Email Full Log.txt").Single());
@@ -49,7 +55,7 @@ namespace PublishingManager.Tests
         public void EmailDocumentsAreSentWithTheirAttachmentsMarkedAndPausedByBatch()
         {
             using (var folder = new TestFolder())
-            using (var server = Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build())
+            using (var server = Smtp())
             {
                 var upload = Start(folder, server.Configuration.Port,
                     folder.Document("Email", "a@mail.example, b@mail.example", "c.pdf"),
@@ -78,7 +84,7 @@ namespace PublishingManager.Tests
         public void SentRecordIsSkippedAndInvalidAddressFails()
         {
             using (var folder = new TestFolder())
-            using (var server = Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build())
+            using (var server = Smtp())
             {
                 folder.Write("XEML.c.pdf.TXT", "");
                 var upload = Start(folder, server.Configuration.Port,
@@ -117,7 +123,7 @@ namespace PublishingManager.Tests
         public void SendOnlyModeReplacesTheRecipientsAndReplyToIsSet()
         {
             using (var folder = new TestFolder())
-            using (var server = Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build())
+            using (var server = Smtp())
             {
                 var upload = Start(folder, server.Configuration.Port, folder.Document("Email", "a@mail.example", "c.pdf"));
                 SetupManager.Settings.CCMode = "Send only to additional recipients";
@@ -139,7 +145,7 @@ namespace PublishingManager.Tests
         public void QuotaWindowIsKeptAndWhatIsLeftIsSaved()
         {
             using (var folder = new TestFolder())
-            using (var server = Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build())
+            using (var server = Smtp())
             {
                 var upload = Start(folder, server.Configuration.Port,
                     folder.Document("Email", "a@mail.example", "c.pdf"), folder.Document("Email", "b@mail.example", "d.pdf"));
