@@ -114,8 +114,8 @@ namespace PublishingManager5
             StringBuilder builder = new StringBuilder();
             foreach (var parameter in source)
             {
-                // Split the parameter string to string. [0]=name [1]=value
-                var splittedString = parameter.Split(new char[] { splitter }, StringSplitOptions.RemoveEmptyEntries);
+                // Split the parameter string at the first '=' only. [0]=name [1]=value
+                var splittedString = parameter.Split(new char[] { splitter }, 2, StringSplitOptions.RemoveEmptyEntries);
 
                 // The log text is built but not returned or written anywhere in this method.
                 builder.AppendLine("Parameter name: " + parameter);

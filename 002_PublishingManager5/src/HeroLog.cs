@@ -93,7 +93,7 @@ namespace PublishingManager5
                         WriteMessage("Status Description", resp.StatusDescription.ToString(), true);
 
                         // Reads the whole error body as UTF-8. This consumes the response stream.
-                        StreamReader sr = new StreamReader(resp.GetResponseStream(),Encoding.UTF8);
+                        using StreamReader sr = new StreamReader(resp.GetResponseStream(),Encoding.UTF8);
                         var data = sr.ReadToEnd();
                         WriteMessage("Server Response",data,true);
                     }

@@ -103,7 +103,7 @@ namespace PublishingManager5
 
               // get Inputstream (file to upload)
               FileInfo fi = new FileInfo(filePath);
-              FileStream fs = fi.OpenRead();
+              using FileStream fs = fi.OpenRead();
 
               // Create FTPRequest
               ftpRequest = (FtpWebRequest)WebRequest.Create(Url);
@@ -112,9 +112,9 @@ namespace PublishingManager5
               ftpRequest.Method = WebRequestMethods.Ftp.UploadFile;
               ftpRequest.UsePassive = true;
               ftpRequest.Proxy = null;
-              // KeepAlive is the inverse of the KeepFTPConnection setting.
-              ftpRequest.KeepAlive = SetupManager.Settings.KeepFTPConnection ? false : true;
-              Stream requestStream = ftpRequest.GetRequestStream();
+              // KeepAlive follows the KeepFTPConnection setting.
+              ftpRequest.KeepAlive = SetupManager.Settings.KeepFTPConnection;
+              using Stream requestStream = ftpRequest.GetRequestStream();
 
               // copy inputstream to ftp outputstrem
               do

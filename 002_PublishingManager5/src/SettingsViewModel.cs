@@ -284,7 +284,8 @@ namespace PublishingManager5
             IsCC = Properties.Settings.Default.IsCC;
             AdditionalRecipients = Properties.Settings.Default.AdditionalRecipients;
             IsOverWriteSender = Properties.Settings.Default.IsOverWriteEmail;
-            
+            // The user settings hold no CC mode, so it takes the default LoadFromFile uses.
+            CCMode = "CC to additional recipients";
             ReplyTo = Properties.Settings.Default.ReplyTo;
             Subject = Properties.Settings.Default.Subject;
             ExternalHTMLPath = Properties.Settings.Default.ExternalHTMLPath;

@@ -136,12 +136,9 @@ namespace PublishingManager5
             }
         }
 
-        /// <summary>
-        /// StartPause is never copied back here, so whatever the user picks for it is lost when the
-        /// screen closes.
-        /// </summary>
         private void Save(object parameter)
         {
+            SetupManager.Settings.StartPaused = YesNoToBoolean(_StartPause);
             SetupManager.Settings.KeepFTPConnection = YesNoToBoolean(_SelectedKeepConnectionAlive);
             SetupManager.Settings.BackupUploadedFiles = YesNoToBoolean(_BackupUpload);
             // Stored as the enum name, for example "Maximized", because the constructor parses the

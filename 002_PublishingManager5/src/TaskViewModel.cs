@@ -61,9 +61,9 @@ namespace PublishingManager5
             set
             {
                 _TaskType = value;
-                // Label depends on TaskType but gets no change notification here, so a bound Label
-                // keeps its old text until it is read again.
                 RaisePropertyChanged();
+                // Label is worked out from TaskType.
+                RaisePropertyChanged("Label");
             }
         }
 

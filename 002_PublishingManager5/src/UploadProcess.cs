@@ -414,8 +414,10 @@ namespace PublishingManager5
                     catch (Exception e)
                     {
                         LogEmailError(e.Message, "", emailRecord);
+                        emailupload.AddErorr();
                     }
-                    if (EmailManager.StautsCode == SmtpStatusCode.LocalErrorInProcessing)
+                    // Bad credentials fail every later email too, so sending stops.
+                    if (EmailManager.StautsCode == SmtpStatusCode.LocalErrorInProcessing || EmailManager.StautsCode == SmtpStatusCode.GeneralFailure)
                     { break; }
 
                     UpdateTaskProgress(TaskType.Email, emailRecord.DisplayName, emailupload, "Sending emails", "");

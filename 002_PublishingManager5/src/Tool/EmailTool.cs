@@ -79,17 +79,24 @@ namespace PublishingManager5.Tool
         }
 
         /// <summary>
-        /// Spins in 100 ms steps until data arrives, with no timeout. Only the first three
-        /// characters are parsed as the reply code. Anything beyond 1024 bytes is not read.
+        /// Waits in 100 ms steps until data arrives, and fails when the server closes the
+        /// connection or sends nothing for 30 seconds. Only the first three characters are parsed
+        /// as the reply code. Anything beyond 1024 bytes is not read.
         /// </summary>
         static bool CheckResponse(Socket socket, int expectedCode)
         {
+            int waited = 0;
             while (socket.Available == 0)
             {
+                // A closed connection reads as ready with nothing to read.
+                if (++waited > 300 || (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0))
+                {
+                    return false;
+                }
                 Thread.Sleep(100);
             }
             Byte[] responseArray = new Byte[1024];
-            socket.Receive(responseArray, 0, socket.Available, SocketFlags.None);
+            socket.Receive(responseArray, 0, Math.Min(socket.Available, responseArray.Length), SocketFlags.None);
             string responseData = Encoding.ASCII.GetString(responseArray);
             int responseCode = Convert.ToInt32(responseData.Substring(0, 3));
             if (responseCode == expectedCode)

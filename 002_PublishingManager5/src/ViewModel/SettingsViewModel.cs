@@ -86,6 +86,7 @@ namespace PublishingManager5.ViewModel
             // written in.
             this.EmailStartDateTime = this.Load<DateTime>(Settings.EmailStartDateTime, DateTime.Now, filePath);
             this.EmailQuotaExprireationDateTime = this.Load<DateTime>(Settings.EmailQuotaExprireationDateTime, DateTime.Now, filePath);
+                this.IsCC = this.Load<bool>(Settings.IsCC, false, filePath);
                 this.IsOverWriteSender = this.Load<bool>(Settings.IsOverWriteEmail, false, filePath);
                 this.CCMode = this.Load<string>(Settings.CCMode, "CC to additional recipients", filePath);
                 this.AdditionalReceipents = this.Load<string>(Settings.AdditionalRecipients, "", filePath);
@@ -124,6 +125,8 @@ namespace PublishingManager5.ViewModel
             IsCC = PublishingManager5.Properties.Settings.Default.IsCC;
             AdditionalReceipents = PublishingManager5.Properties.Settings.Default.AdditionalRecipients;
             IsOverWriteSender = PublishingManager5.Properties.Settings.Default.IsOverWriteEmail;
+            // The user settings hold no CC mode, so it takes the default LoadFromFile uses.
+            CCMode = "CC to additional recipients";
             ReplyTo = PublishingManager5.Properties.Settings.Default.ReplyTo;
             Subject = PublishingManager5.Properties.Settings.Default.Subject;
             ExternalHTMLPath = PublishingManager5.Properties.Settings.Default.ExternalHTMLPath;
@@ -183,6 +186,7 @@ namespace PublishingManager5.ViewModel
             this.SetValue(Settings.AdditionalRecipients, AdditionalReceipents.ToString(), filePath);
 
             this.SetValue(Settings.IsOverWriteEmail, IsOverWriteSender.ToString(), filePath); 
+            this.SetValue(Settings.CCMode, CCMode, filePath);
 
             this.SetValue(Settings.ReplyTo, ReplyTo, filePath);
             this.SetValue(Settings.Subject, Subject, filePath);
