@@ -10,9 +10,9 @@ namespace PublishingManager.Tests
 {
     public class HeroTests
     {
-        static HeroServer.HeroServer Server(TestFolder folder)
+        static HeroServer.HeroServer Server(TestFolder folder, string password = "secret")
         {
-            var server = new HeroServer.HeroServer(HeroServer.HeroServer.FreePort(), HeroServer.HeroServer.FreePort(), folder.File("hero"), "bob", "secret");
+            var server = new HeroServer.HeroServer(HeroServer.HeroServer.FreePort(), HeroServer.HeroServer.FreePort(), folder.File("hero"), "bob", password);
             server.Start();
             return server;
         }
@@ -48,11 +48,11 @@ namespace PublishingManager.Tests
         public void HeroUploadsConfirmsMarksAndRemovesTheDocuments()
         {
             using (var folder = new TestFolder())
-            using (var server = Server(folder))
+            using (var server = Server(folder, "se&cr+t="))
             {
                 server.BusyRequests = 1;
                 server.BusyMinutes = 0;
-                var upload = Run(folder, server, "secret",
+                var upload = Run(folder, server, "se&cr+t=",
                     folder.Document("Hero", "", "System.Users.txt"), folder.Document("Hero", "", "a.pdf"), folder.Document("Hero", "", "b.pdf"));
 
                 string[] received = Received(server);
@@ -141,6 +141,19 @@ namespace PublishingManager.Tests
 
                 Assert.False(process.HeroManager.OpenSession(process));
                 Assert.Equal(99, process.HeroManager.HTTPConnectionRetry);
+
+                // A server that answers "Waiting" with no wait, again and again: each answer is a try.
+                using (var busy = Server(folder))
+                {
+                    busy.BusyRequests = int.MaxValue;
+                    busy.BusyMinutes = 0;
+                    SetupManager.SetupHelper.SetValue(DefaultSettings.UserAuthorizeURL, busy.TokenRequestUrl);
+                    process = new HeroProcess { Manifest = manifest };
+                    process.Log.Open(ApplicationParameters.LogPath, "Busy");
+                    var opening = System.Threading.Tasks.Task.Run(() => process.HeroManager.OpenSession(process));
+                    Assert.True(opening.Wait(60000));
+                    Assert.False(opening.Result);
+                }
             }
         }
     }

@@ -28,7 +28,7 @@ namespace PublishingManager.Tests
         {
             using (var folder = new TestFolder())
             {
-                var manifest = Read(folder, "#Revision|4", "#Version|Launcher 9", "#Protocol|1", "#Destination|Hero",
+                var manifest = Read(folder, "#Revision|4", "#Version|Launcher 9-2", "#Protocol|1", "#Destination|Hero",
                     "#Email|Run", "#PMW|Run",
                     folder.Document("Hero", "", "System.Users.txt"),
                     folder.Document("Hero", "", "a.pdf"),
@@ -40,7 +40,7 @@ namespace PublishingManager.Tests
                     folder.Document("Hero", "", "after-blank.pdf"));
 
                 Assert.Equal(4, manifest.Revision);
-                Assert.Equal("Launcher 9", manifest.Version);
+                Assert.Equal("Launcher 9-2", manifest.Version);
                 Assert.Equal(1, manifest.Protocol);
                 Assert.Equal(new[] { "System.Users.txt", "a.pdf", "b.pdf", "c.pdf", "d.pdf" }, Names(manifest.ManifestRecords));
                 Assert.Equal(folder.File("a.pdf"), manifest.ManifestRecords[1].FilePath);
@@ -61,6 +61,7 @@ namespace PublishingManager.Tests
                 // 001's manifest reads the same file into the same record class.
                 var older = new PM7.Core.Manifest();
                 Assert.True(older.TryReadManifest(), older.ErrorMessage);
+                Assert.Equal("Launcher 9-2", older.Version);
                 Assert.Equal(new[] { "d.pdf" }, Names(older.CandidateList(ProcessKind.DocumentUploadPMW)));
             }
         }
@@ -90,12 +91,12 @@ namespace PublishingManager.Tests
                 folder.Start("manifest=" + folder.Manifest("#Revision|4", folder.Document("Hero", "", "a.pdf"), "Hero|x|y"));
                 var manifest = new Manifest();
                 Assert.False(manifest.TryReadManifest());
-                Assert.EndsWith("at line 2", manifest.ErrorMessage);
+                Assert.EndsWith("at line 3", manifest.ErrorMessage);
 
                 folder.Manifest("#Revision|4", folder.Document("Hero", "", "a.pdf").Replace("|4|$ROOT", "|0|$ROOT"));
                 manifest = new Manifest();
                 Assert.False(manifest.TryReadManifest());
-                Assert.Equal("File revision is not the same with manifest definition at line 1", manifest.ErrorMessage);
+                Assert.Equal("File revision is not the same with manifest definition at line 2", manifest.ErrorMessage);
             }
         }
 

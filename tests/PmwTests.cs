@@ -24,9 +24,9 @@ namespace PublishingManager.Tests
             return upload;
         }
 
-        static PMWServer.PMWServer Server(TestFolder folder)
+        static PMWServer.PMWServer Server(TestFolder folder, string token = "tok")
         {
-            return new PMWServer.PMWServer(PMWServer.PMWServer.FreePort(), folder.File("pmw"), "u@mail.example", "tok");
+            return new PMWServer.PMWServer(PMWServer.PMWServer.FreePort(), folder.File("pmw"), "u@mail.example", token);
         }
 
         static string Log(TestFolder folder)
@@ -38,12 +38,14 @@ namespace PublishingManager.Tests
         public void PmwDocumentsAreUploadedMarkedAndThenRemoved()
         {
             using (var folder = new TestFolder())
-            using (var server = Server(folder))
+            using (var server = Server(folder, "t0k+/=="))
             {
-                var upload = Run(folder, server, "u@mail.example", "tok",
-                    folder.Document("PMW", "", "d1.pdf"), folder.Document("PMW", "", "d2.pdf"), folder.Document("Hero", "", "h.pdf"));
+                var upload = Run(folder, server, "u@mail.example", "t0k+/==",
+                    folder.Document("PMW", "", "d1.pdf"), folder.Document("PMW", "", "d2.pdf"), folder.Document("Hero", "", "h.pdf"),
+                    folder.Document("PMW", "", "Rent & Fees #2.pdf"));
 
                 Assert.Equal("Content of d1.pdf", File.ReadAllText(folder.File("pmw/d1.pdf")));
+                Assert.Equal("Content of Rent & Fees #2.pdf", File.ReadAllText(folder.File("pmw/Rent & Fees #2.pdf")));
                 Assert.Equal("Content of d2.pdf", File.ReadAllText(folder.File("pmw/d2.pdf")));
                 Assert.False(File.Exists(folder.File("pmw/h.pdf")));
                 Assert.True(File.Exists(folder.File("XPMW.d1.pdf.TXT")));

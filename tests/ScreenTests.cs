@@ -32,7 +32,29 @@ namespace PublishingManager.Tests
             public bool IsParallelProcessRunning() { return true; }
             public void PauseProcess() { Calls.Add("pause"); }
             public void ResumeProcess() { Calls.Add("resume"); }
-            public Task CancelProcessAsync() { Calls.Add("cancel"); return Task.CompletedTask; }
+            public Task Cancelling = Task.CompletedTask;
+            public Task CancelProcessAsync() { Calls.Add("cancel"); return Cancelling; }
+        }
+
+        /// <summary>A process whose worker reports until it is stopped, as a task's worker does.</summary>
+        class ReportingProcess : Selnorix.ParallelProcess
+        {
+            protected override void InternalRun()
+            {
+                while (!ProcessTerminated)
+                {
+                    DoStatusCallback();
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Thread.Sleep(50);
+            }
         }
 
         class AnsweringDialog : IDialogService
@@ -109,6 +131,7 @@ namespace PublishingManager.Tests
                 Assert.Equal(EmailSetupViewModel.ReplyandOverwrite, settings.ReplyMode);
                 Assert.Equal(TimeFrequency.Daily, settings.TimeFrequency);
                 Assert.Equal("secret", new EmailSetupViewModel().Password);
+                Assert.Equal("secret", PM7.Tools.StringTool.DecryptString(SetupManager.SetupHelper.Load<string, DefaultSettings>(DefaultSettings.Password)));
 
                 setup = new EmailSetupViewModel { Workspace = workspace };
                 workspace.PushView(setup);
@@ -150,18 +173,44 @@ namespace PublishingManager.Tests
                 Assert.Equal(new[] { "pause", "resume" }, task.Calls);
                 Assert.True(File.Exists(folder.File("c.pdf")));
 
+                // Nothing is removed while the tasks are still being cancelled.
                 task.Calls.Clear();
                 dialog.Answer = UserDecision.Yes;
+                task.Cancelling = new TaskCompletionSource<bool>().Task;
+                workspace.CloseCommand.Execute(null);
+                Thread.Sleep(300);
+                Assert.Equal(new[] { "pause", "cancel" }, task.Calls);
+                Assert.True(File.Exists(folder.File("c.pdf")));
+
+                task.Calls.Clear();
+                task.Cancelling = Task.CompletedTask;
                 workspace.CloseCommand.Execute(null);
 
                 Assert.Equal(new[] { "pause", "cancel", "log" }, task.Calls);
-                for (int i = 0; i < 100 && File.Exists(folder.File("c.pdf")); i++)
-                {
-                    Thread.Sleep(50);
-                }
+                WaitFor(() => !File.Exists(folder.File("XEML.c.pdf.TXT")));
                 Assert.False(File.Exists(folder.File("c.pdf")));
                 Assert.False(File.Exists(folder.File("XEML.c.pdf.TXT")));
             }
+        }
+
+        [Fact]
+        public void ResumeBeforeTheWorkerPausesWithdrawsThePauseAndCancelReleasesAPausedWorker()
+        {
+            SynchronizationContext.SetSynchronizationContext(new HeldContext());
+            var process = new ReportingProcess();
+            process.Run(status => { }, true);
+
+            process.Pause();
+            process.Resume();
+            WaitFor(() => process.Status.State == Selnorix.ParallelProcessState.Running);
+            Assert.Equal(Selnorix.ParallelProcessState.Running, process.Status.State);
+
+            process.Pause();
+            WaitFor(() => process.Status.State == Selnorix.ParallelProcessState.Paused);
+            Assert.Equal(Selnorix.ParallelProcessState.Paused, process.Status.State);
+            process.Cancel();
+            WaitFor(() => process.Status.State == Selnorix.ParallelProcessState.Cancelled);
+            Assert.Equal(Selnorix.ParallelProcessState.Cancelled, process.Status.State);
         }
     }
 }

@@ -89,17 +89,17 @@ namespace PublishingManager.Tests
         }
 
         [Fact]
-        public void PlainPasswordWrittenByHandIsHeldAndStoredEncrypted()
+        public void PlainPasswordWrittenByHandIsStoredEncryptedAndReadBackPlain()
         {
             using (var folder = new TestFolder())
             {
-                folder.Write("Publishing Setting.cfg", "<Settings><Password>secret</Password></Settings>");
+                string file = folder.Write("Publishing Setting.cfg", "<Settings><Password>secret</Password></Settings>");
                 folder.Start();
 
-                Assert.Equal("secret", PM7.Tools.StringTool.DecryptString(SetupManager.Settings.Password));
-                Assert.DoesNotContain("secret", File.ReadAllText(folder.File("Publishing Setting.cfg")));
+                Assert.Equal("secret", SetupManager.Settings.Password);
+                Assert.Equal("secret", PM7.Tools.StringTool.DecryptString(XDocument.Load(file).Root.Element("Password").Value));
                 SetupManager.TryReadingConfigFile();
-                Assert.Equal("secret", PM7.Tools.StringTool.DecryptString(SetupManager.Settings.Password));
+                Assert.Equal("secret", SetupManager.Settings.Password);
             }
         }
     }

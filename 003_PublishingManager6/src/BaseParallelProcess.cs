@@ -300,16 +300,15 @@ namespace PublishingManager6
             // Can we delete the file?
             try
             {
-                // Markers are deleted before the document. If a delete throws partway, some
-                // markers may already be gone, so a later pass finds the record incomplete and
-                // skips it.
+                // The document is deleted before its markers, so a document that cannot be
+                // deleted keeps them and a later pass tries it again.
+                File.Delete(record.FilePath);
                 foreach (string prefix in requiredFiles)
                 {
                     string rprefix = prefix;
                     string prefixFilepath = record.GetExtensionFilePath(rprefix);
                     File.Delete(prefixFilepath);
                 }
-                File.Delete(record.FilePath);
 
                 return true;
             }

@@ -481,9 +481,9 @@ namespace PublishingManager6
                     string SMTPServer = SetupManager.Settings.SMTPServer;
                     string SMTPUsername = SetupManager.Settings.SMTPUsername;
                     int Port = SetupManager.Settings.Port;
-                    // The password is stored encrypted in settings and decrypted only to build the
-                    // credential.
-                    string Password = StringTool.DecryptString(SetupManager.Settings.Password);
+                    // The password is stored encrypted in the settings file; Settings holds it
+                    // decrypted.
+                    string Password = SetupManager.Settings.Password;
                     bool EnableSSL = SetupManager.Settings.EnableSSL;
                     bool enableSMTPAuthorization = SetupManager.Settings.SMTPAuthorization;
 

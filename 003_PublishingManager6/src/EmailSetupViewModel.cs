@@ -39,7 +39,7 @@ namespace PublishingManager6
         private bool _SMTPAuthorization = SetupManager.Settings.SMTPAuthorization;
         private bool _EnableSSL = SetupManager.Settings.EnableSSL;
         private string _EmailAddress = SetupManager.Settings.EmailAddress;
-        private string _Password = SetupManager.Settings.Password;
+        private string _Password = StringTool.EncryptData(SetupManager.Settings.Password);
         private int _EmailBatch = SetupManager.Settings.EmailBatch;
         public static readonly int DEFAULT_EMAIL_BATCH = 2;
         private int _PausedSeconds = SetupManager.Settings.PausedSeconds;
@@ -163,7 +163,7 @@ namespace PublishingManager6
 
 
         /// <summary>
-        /// The backing field holds the encrypted form, as loaded from Settings.Password. The getter
+        /// The backing field holds the encrypted form of Settings.Password. The getter
         /// decrypts on every read and the setter encrypts, so bindings only see plain text.
         /// </summary>
         public string Password
@@ -547,7 +547,7 @@ namespace PublishingManager6
                 SetupManager.Settings.SMTPAuthorization = SMTPAuthorization;
                 SetupManager.Settings.EnableSSL = EnableSSL;
                 SetupManager.Settings.EmailAddress = EmailAddress;
-                SetupManager.Settings.Password = _Password;
+                SetupManager.Settings.Password = Password;
                 SetupManager.Settings.EmailBatch = EmailBatch;
                 SetupManager.Settings.TimeFrequency = EmailFrequency;
                 SetupManager.Settings.PausedSeconds = PausedSeconds;
@@ -606,7 +606,7 @@ namespace PublishingManager6
                 SetupManager.SetupHelper.SetValue(Settings.SMTP, _SMTPServer);
                 SetupManager.SetupHelper.SetValue(Settings.SMTPPort, _SMTPPort.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.EmailAddress, _EmailAddress);
-                SetupManager.SetupHelper.SetValue(Settings.Password, StringTool.EncryptData(_Password));
+                SetupManager.SetupHelper.SetValue(Settings.Password, _Password);
                 SetupManager.SetupHelper.SetValue(Settings.SSL, _EnableSSL.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.AdditionalRecipients, _AdditionalRecipients);
                 SetupManager.SetupHelper.SetValue(Settings.Subject, _Subject);
@@ -649,7 +649,7 @@ namespace PublishingManager6
                 ErrorMessage = "SMTP server name can not contain @ character";
                 return false;
             }
-            else if (string.IsNullOrEmpty(SMTPPort.ToString()))
+            else if (SMTPPort == 0)
             {
                 ErrorMessage = "SMTP port is required";
                 return false;

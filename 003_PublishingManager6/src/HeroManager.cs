@@ -274,7 +274,9 @@ namespace PublishingManager6
 
                 while(HTTPConnectionRetry < _MaxHTTPConnection)
                 {
-                    string input = "pmid=" + HeroUserName + "&pswd=" + HeroPassword;
+                    // Form values are escaped, so a '&', '+' or '=' in the password reaches the
+                    // server as typed.
+                    string input = "pmid=" + Uri.EscapeDataString(HeroUserName) + "&pswd=" + Uri.EscapeDataString(HeroPassword);
                     Stream response = null;
 
                     if (TryWebRequest(UserAuthorizeURL, input, ref response))
@@ -363,10 +365,10 @@ namespace PublishingManager6
                     }
                     System.Threading.Thread.Sleep(1000);
                 }
-
-
-                CalculateRetry();
             }
+
+            // Every Waiting answer counts as a try, a wait of zero minutes too.
+            CalculateRetry();
         }
 
         private void CalculateRetry()
@@ -526,6 +528,8 @@ namespace PublishingManager6
                     }
                     break;
                 default:
+                    // the server's answer to the file token request
+                    fileTokenFailureMessage = manifestRecord.ServerMessage;
                     // add sub header
                     process.Summary.SubHeader = fileTokenFailureMessage;
                     summary.Increment(ProcessOutcome.Failed);
@@ -662,7 +666,7 @@ namespace PublishingManager6
                 FileInfo fileInfo = new FileInfo(filePath);
 
                 // Create a reader to read the file
-                FileStream fileStream = fileInfo.OpenRead();
+                using FileStream fileStream = fileInfo.OpenRead();
                 // Create a request to upload the file to the specified destination
 
                 std.FtpWebRequest request = (std.FtpWebRequest)std.WebRequest.Create(Url);
@@ -676,7 +680,7 @@ namespace PublishingManager6
                 // The request will remain open until the status results the data is done being sent
                 // we also need to close the response 
 
-                Stream writeStream = request.GetRequestStream();
+                using Stream writeStream = request.GetRequestStream();
 
                 while (true)
                 {

@@ -42,9 +42,6 @@ namespace PublishingManager6
         { 
             get
             {
-                // Unlike UserName and ManifestPath, the setter does not write back to
-                // ApplicationParameters, so a box emptied here reads back the shared password on
-                // the next get.
                 if (string.IsNullOrEmpty(_Password))
                 {
                     _Password = ApplicationParameters.Password;//Password could be set when editing wizard from uploading viewmodel
@@ -54,6 +51,7 @@ namespace PublishingManager6
             set 
             {
                 _Password = value;
+                ApplicationParameters.Password = value;//as UserName, the upload process authenticates with it
                 RaisePropertyChanged();
             }
         }

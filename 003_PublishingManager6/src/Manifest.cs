@@ -186,6 +186,7 @@ namespace PublishingManager6
 
       if (System.IO.File.Exists(manifestPath))
       {
+        ErrorRowIndex = 1;
         var textReader = new StreamReader(manifestPath);
         // The header consumes every leading line that starts with '#'. The first line that does
         // not start with '#' is returned and becomes the first record line, so header lines must
@@ -209,9 +210,7 @@ namespace PublishingManager6
           {
             // Handle the exception to close the file
             textReader.Close();
-            // ErrorRowIndex counts record lines only, starting at 1, and header lines are not
-            // counted. The third record after the header is reported as "line 3". The counter is
-            // not reset, so a second parse on the same instance keeps counting from the old value.
+            // ErrorRowIndex is the record's line in the file, header lines included.
             this.ErrorMessage = ex.Message + " at line " + ErrorRowIndex;
             return false;
           }
@@ -300,10 +299,11 @@ namespace PublishingManager6
 
       while (inputLine != null && inputLine.StartsWith(HeaderCharacter))
       {
-        // Both '#' and '-' are removed from the whole line before splitting on '|', so a line like
-        // "#-- Revision|12" yields {"Revision","12"}. Any dash inside a value is removed too, and
+        ErrorRowIndex++;
+        // The leading '#' and '-' characters are removed before splitting on '|', so a line like
+        // "#--Revision|12" yields {"Revision","12"}. A dash or '#' inside a value is kept, and
         // a line that does not split into exactly two non-empty parts is skipped.
-        string[] headerRecord = inputLine.Replace(HeaderCharacter,"").Replace("-","").Split(new char[] { ManifestSplitterChar }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] headerRecord = inputLine.TrimStart(HeaderCharacter[0], '-').Split(new char[] { ManifestSplitterChar }, System.StringSplitOptions.RemoveEmptyEntries);
         // at least a pair
         if (headerRecord.Length != 2)
         {
@@ -313,10 +313,9 @@ namespace PublishingManager6
         {
           switch (headerRecord[0])
           {
-            // The flag is set whatever value follows, so "AlphaTest|false" still enables alpha
-            // test.
+            // Any value but "false" enables alpha test.
             case AlphaTestHeader:
-              this.IsAlphaTest = true;
+              this.IsAlphaTest = !"false".Equals(headerRecord[1].Trim(), StringComparison.OrdinalIgnoreCase);
               break;
             case RevisionHeader:
               int recordRevision = 0;

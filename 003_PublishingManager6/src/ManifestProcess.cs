@@ -73,8 +73,7 @@ namespace PublishingManager6
         {
             get
             {
-                // Protocol is never assigned in this class (the Protocol header branch only sets a
-                // local), so this returns the newer URL only if a caller sets Protocol.
+                // Protocol comes from the manifest's Protocol header.
                 return (Protocol == 1) ? FILE_AUTH_URL_200 : FILE_AUTH_URL;
             }
         }
@@ -369,9 +368,9 @@ namespace PublishingManager6
             string path = ApplicationParameters.ManifestPath;
             if (File.Exists(path))
             {
-                // The reader is closed on both return paths, but not if ReadManifestHeader or
+                // The reader is closed on both return paths, and disposed if ReadManifestHeader or
                 // ReadLine throws.
-                TextReader reader = new StreamReader(path);
+                using TextReader reader = new StreamReader(path);
                 string s = ReadManifestHeader(reader);
                 ManifestRecord record;
                 // Parsing stops at the first empty line, so any records after a blank line are
@@ -481,16 +480,15 @@ namespace PublishingManager6
             }
             string s = textReader.ReadLine();
 
-            // Throws if the file has no lines or ends while still in the header, because ReadLine
-            // then returns null.
-            while (s.StartsWith(HeaderCharacter))
+            // Ends at the first line that is not a header, or at the end of the file.
+            while (s != null && s.StartsWith(HeaderCharacter))
             {
 
-                // The "#" and "-" characters are removed before splitting on "|", so "# Revision |
-                // 3" becomes "Revision" and "3"; the surrounding spaces remain, so such a line
-                // matches no case.
+                // The leading "#" and "-" characters are removed before splitting on "|", so
+                // "# Revision | 3" becomes " Revision " and " 3"; the surrounding spaces remain, so
+                // such a line matches no case. A "-" inside a value is kept.
                 string[] headerArray =
-                    s.Replace(HeaderCharacter, "").Replace("-", "").Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
+                    s.TrimStart(HeaderCharacter[0], '-').Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
                 // Malformed header lines are skipped rather than treated as errors.
                 if (headerArray.Length != 2)
                 {
@@ -500,7 +498,7 @@ namespace PublishingManager6
                 switch (headerArray[0])
                 {
                     case AlphaTestHeader:
-                        IsAlphaTest = true;
+                        IsAlphaTest = !"false".Equals(headerArray[1].Trim(), StringComparison.OrdinalIgnoreCase);
                         break;
                     case RevisionHeader:
                         int revision = 0;
@@ -534,12 +532,11 @@ namespace PublishingManager6
                         break;
                     case ProtocolHeader:
                         int protocol = 0;
-                        // The parsed value is kept only in a local, so the Protocol property is
-                        // left unchanged.
                         if (!int.TryParse(headerArray[1], out protocol))
                         {
                             protocol = 1; // default
                         }
+                        Protocol = protocol;
                         break;
                     default:
                         // Any other header is read as an action name with a task setting, for
@@ -719,6 +716,7 @@ namespace PublishingManager6
             FileSummary fileSummary = new FileSummary();
 
             fileSummary.process = process;
+            fileSummary.ProcessStatus = status;
             DoFileProgressCallBack(fileSummary);
         }
 

@@ -245,8 +245,10 @@ namespace PublishingManager6
             }
             if (SetupManager.Settings.AutomaticallyCloseProgram == true)
             {
+                // Confirmed files are removed first, as on a close through the Close command.
                 // Automatic close exits with code -1. A close through the Close command exits with
                 // 0.
+                Manifest.Cleanup.Run();
                 Environment.Exit(-1);
             }
         }
@@ -614,10 +616,10 @@ namespace PublishingManager6
 
         /// <summary>
         /// Running tasks are paused while the question is shown. "No" resumes them and keeps the
-        /// program open. "Yes" cancels them and then removes confirmed files, logs the close and
-        /// exits.
+        /// program open. "Yes" cancels them and, once they are cancelled, removes confirmed files,
+        /// logs the close and exits.
         /// </summary>
-        void Close(object parameter)
+        async void Close(object parameter)
         {
 
             if (IsProcessRunning())
@@ -626,7 +628,7 @@ namespace PublishingManager6
                 UserDecision decision = ServiceLocator.GetService<IDialogService>(ServiceLocator.Current).ShowYesNoDialog("Warning", "The process is still running. Are you sure to terminate the program?");
                 if (decision == UserDecision.Yes)
                 {
-                    CancelRunningProcess();
+                    await CancelRunningProcess();
                 }
                 else
                 {
@@ -695,7 +697,7 @@ namespace PublishingManager6
         /// Cancels the tasks one after another. Each cancellation is awaited before the next task
         /// is asked.
         /// </summary>
-        private async void CancelRunningProcess()
+        private async Task CancelRunningProcess()
         {
             foreach (BaseViewModel tsk in Tasks)
             {
@@ -750,6 +752,7 @@ namespace PublishingManager6
 
             if (candidates.Count == 0)
             {
+                log.Close();
                 return 0;
             }
 

@@ -211,6 +211,7 @@ namespace PublishingManager6
              if (this.UploadViewModel.Hero.HeroProcess.UploadingState==ParallelProcessState.Running)
             {
                 this.UploadViewModel.Hero.HeroProcess.Pause();
+                _PausedForView = true;
             }
             
             // The first screen has no screen before it, so the stack stays empty and popping from
@@ -234,6 +235,7 @@ namespace PublishingManager6
             if (this.ViewStack.Count > 0)
             {
                 this.ViewContent = this.ViewStack.Pop();
+                this.Header = this.ViewContent.Caption;
                 ResuemProcess();
             }
             else
@@ -245,16 +247,22 @@ namespace PublishingManager6
         }
 
         /// <summary>
-        /// Resumes only when the upload screen is shown again and its process is Paused; any other
-        /// state is left as it is.
+        /// True while the upload is paused because another screen was pushed over it.
+        /// </summary>
+        private bool _PausedForView;
+
+        /// <summary>
+        /// Resumes only when the upload screen is shown again and PushView paused its process; a
+        /// pause the user made is left as it is.
         /// </summary>
         private void ResuemProcess()
         {
             if (ViewContent is UploadViewModel)
             {
                 UploadViewModel uploadViewModel = ViewContent as UploadViewModel;
-                if (uploadViewModel.Hero.HeroProcess.UploadingState == ParallelProcessState.Paused)
+                if (_PausedForView)
                 {
+                    _PausedForView = false;
                     uploadViewModel.Hero.HeroProcess.Resume();
                 }
                 

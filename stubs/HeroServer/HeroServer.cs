@@ -173,16 +173,16 @@ namespace HeroServer
             }
         }
 
-        // The client does not url-encode, so split on the literal markers: first value runs up to
-        // the second marker, the second value is everything after it.
+        // Split on the literal markers: first value runs up to the second marker, the second value
+        // is everything after it. Both are form-decoded.
         private static bool Split(string body, string first, string second, out string a, out string b)
         {
             a = b = null;
             if (!body.StartsWith(first, StringComparison.Ordinal)) return false;
             int at = body.IndexOf(second, first.Length, StringComparison.Ordinal);
             if (at < 0) return false;
-            a = body.Substring(first.Length, at - first.Length);
-            b = body.Substring(at + second.Length);
+            a = WebUtility.UrlDecode(body.Substring(first.Length, at - first.Length));
+            b = WebUtility.UrlDecode(body.Substring(at + second.Length));
             return true;
         }
 

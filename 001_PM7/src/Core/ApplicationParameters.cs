@@ -213,10 +213,10 @@ namespace PM7.Core
             sb.AppendLine("The program parameters count : " + parameters.Count());
             foreach (string parameter in parameters)
             {
-                // Empty pieces are dropped, so "manifest==x" still yields two parts.
-                // "pmwtoken=a=b" yields three and is ignored, which means values containing '='
-                // are never accepted.
-                string[] fullParameter = parameter.Split(new char[1] { splitter }, StringSplitOptions.RemoveEmptyEntries);
+                // Split at the first '=' only, so a value keeps its own '=' characters
+                // ("pmwtoken=a=b" gives "a=b"). Empty pieces are dropped, so "manifest==x" still
+                // yields two parts.
+                string[] fullParameter = parameter.Split(new char[1] { splitter }, 2, StringSplitOptions.RemoveEmptyEntries);
                 if (fullParameter.Count() == 2)
                 {
                     string name = fullParameter[0];

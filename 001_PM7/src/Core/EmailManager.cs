@@ -200,9 +200,8 @@ namespace PM7.Core
 
             // Only successful sends are counted, so skipped and failed documents do not advance
             // the batch. With EmailBatch 50 the pause comes before the 51st, 101st and later
-            // sends. An EmailBatch of zero makes the modulo throw once emailed is nonzero, and
-            // Run's catch then records that candidate as failed.
-            if ((emailed != 0 && emailed % batch == 0) && pausedSeconds > 0)
+            // sends. An EmailBatch of zero never pauses.
+            if ((emailed != 0 && batch > 0 && emailed % batch == 0) && pausedSeconds > 0)
             {
                 var caption = $"Email service pauses every {batch.PuralString("email")} sent. The next email will start in ";
                 var message = $"{caption}{(new TimeSpan(0, 0, pausedSeconds)).ToMinutesAndSeconds()}";
@@ -675,9 +674,10 @@ namespace PM7.Core
                 }
                 if (!string.IsNullOrEmpty(SetupManager.Settings.ReplyTo))
                 {
+                    SetupAddressee(email.ReplyToList, SetupManager.Settings.ReplyTo, out invalidEmails);
                     if (!string.IsNullOrEmpty(invalidEmails))
                     {
-                        errorMessage = errorMessage + "Invalid reply to email adddress " + AdditionalRecipients;
+                        errorMessage = errorMessage + "Invalid reply to email adddress " + invalidEmails;
                     }
                 }
 
@@ -687,6 +687,9 @@ namespace PM7.Core
                         {
                             if (!string.IsNullOrEmpty(AdditionalRecipients))
                             {
+                                // Clearing CC first keeps the addresses added above from being
+                                // listed twice.
+                                email.CC.Clear();
                                 if (!SetupAddressee(email.CC, AdditionalRecipients, out invalidEmails))
                                 {
                                     errorMessage = errorMessage + "Invalid cc email adddress " + AdditionalRecipients;

@@ -38,7 +38,7 @@ namespace PM7.Core {
             get {
                 if (!string.IsNullOrEmpty(RawData)) {
                     var list = RawData.Split(new char[] { _Seperator }, StringSplitOptions.RemoveEmptyEntries);
-                    return list.LastOrDefault().Trim();
+                    return (list.LastOrDefault() ?? "").Trim();
                 } else
                     return "";
             }

@@ -213,7 +213,7 @@ namespace PM7.Core
 			WriteMessage("HTTP Status Description", response.StatusDescription.ToString(), true);
 
 			// retrieve response stream
-			StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
+			using StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
 			string streamMessage = reader.ReadToEnd();
 			WriteMessage("HTTP Server Response", streamMessage, true);
 		}

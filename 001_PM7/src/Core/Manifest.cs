@@ -158,6 +158,7 @@ namespace PM7.Core {
 
         public bool TryParseManifest() {
             var manifest = ApplicationParameters.ManifestPath;
+            ErrorRowIndex = 1;
 
             if (File.Exists(manifest)) {
                 // ReadManifestHeader reads every leading "#" line. It returns the first line that
@@ -176,6 +177,8 @@ namespace PM7.Core {
                         manifestRecord.Parse(stream, Destination, Revision, ApplicationParameters.UserName);
                     } catch (Exception ex) {
                         textReader.Close();
+                        // A failed read keeps no records, so a later read parses the file again.
+                        ManifestRecords.Clear();
                         ErrorMessage = ex.Message + " at line " + ErrorRowIndex;
                         return false;
                     }
@@ -216,21 +219,22 @@ namespace PM7.Core {
             var line = textReader.ReadLine();
 
             while (line != null && line.StartsWith(HeaderCharacter)) {
-                // All "#" and "-" characters are removed from the whole line, values included,
-                // before it is split on "|". For example, "#--Revision|3" gives ["Revision", "3"],
-                // and a value of "1-2" becomes "12".
-                string[] words = line.Replace(HeaderCharacter, "").Replace("-", "").Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
+                ErrorRowIndex++;
+                // The leading "#" and "-" characters are removed before the line is split on "|".
+                // For example, "#--Revision|3" gives ["Revision", "3"], and a value of "1-2" stays
+                // "1-2".
+                string[] words = line.TrimStart(HeaderCharacter[0], '-').Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
                 // A line that does not give exactly two non-empty fields is skipped.
                 if (words.Length != 2) {
                     line = textReader.ReadLine();
                     continue;
                 }
 
-                // Names are matched case-sensitively. AlphaTest is switched on whatever its value
-                // is.
+                // Names are matched case-sensitively. AlphaTest is switched on by any value but
+                // "false".
                 switch (words[0]) {
                     case AlphaTestHeader:
-                        IsAlphaTest = true;
+                        IsAlphaTest = !"false".Equals(words[1].Trim(), StringComparison.OrdinalIgnoreCase);
                         break;
 
                     case RevisionHeader:

@@ -28,14 +28,17 @@ namespace PM7.Core
             var element = xml.Root.Element(name);
             if (element == null)
             {
+                // The default is added to the file, so the file gains the setting.
                 if (defaultValue != null)
                 {
                     xml.Root.Add(new XElement(name, defaultValue.ToString()));
+                    xml.Save(ConfigFilePath);
                     return defaultValue;
                 }
                 else
                 {
                     xml.Root.Add(new XElement(name, Convert.ToString(default(T))));
+                    xml.Save(ConfigFilePath);
                     return default(T);
                 }
 

@@ -30,7 +30,7 @@ namespace PM7.Service
         #region Implementation
         #region Public methods
         /// <summary>
-        /// Deletes the confirmation files of each record, then the document itself. A record is
+        /// Deletes the document of each record, then its confirmation files. A record is
         /// deleted only when every confirmation file it lists is present.
         /// </summary>
         public override void Run()
@@ -98,23 +98,34 @@ namespace PM7.Service
                     else
                     {
                         bool hasError = false;
-                        foreach (ProcessKind pk in r.ProcessList)
+                        try
                         {
-                            if (pk == ProcessKind.DocumentConfirmToHero || pk == ProcessKind.DocumentRemove) continue;
+                            // The document goes first, so a document that cannot be deleted keeps
+                            // its confirmation files and a later cleanup tries it again.
+                            File.Delete(r.FilePath);
+                            Log.WriteMessage("Delete", r.FilePath, false);
 
-                            string p = "";
-                            r.TryGetProcessFileName(pk, out p);
-                            File.Delete(p);
-                            // Processed is counted per deleted confirmation file, not per record.
+                            foreach (ProcessKind pk in r.ProcessList)
+                            {
+                                if (pk == ProcessKind.DocumentConfirmToHero || pk == ProcessKind.DocumentRemove) continue;
+
+                                string p = "";
+                                r.TryGetProcessFileName(pk, out p);
+                                File.Delete(p);
+                                Log.WriteMessage("Delete", p, false);
+                            }
+                            // Marked only now, because a removed record lists no processes.
+                            r.IsFileRemoved = true;
+                            // Processed is counted once per record, as the total is.
                             ps.Increment(ProcessOutcome.Processed);
-                            Log.WriteMessage("Delete", p, false);
                         }
-
-
-                        // The document goes last, after all its confirmation files are deleted.
-                        File.Delete(r.FilePath);
-                        r.IsFileRemoved = true;
-                        Log.WriteMessage("Delete", r.FilePath, false);
+                        catch (Exception ex)
+                        {
+                            // A file that cannot be deleted fails its record only; cleanup goes on.
+                            hasError = true;
+                            Log.WriteMessage("Error", ex.Message, false);
+                            ps.Increment(ProcessOutcome.Failed);
+                        }
                         Log.WriteLineBreak(false);
 
                     }

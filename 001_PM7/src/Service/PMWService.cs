@@ -204,19 +204,20 @@ namespace PM7.Service
                 return 0;
             }
 
-            String url = _DocumentURL + "?email=" + ApplicationParameters.PMWUserName + "&token=" + ApplicationParameters.PMWToken;
+            // Each value is escaped, so spaces, '&' or '#' in it stay inside its own parameter.
+            String url = _DocumentURL + "?email=" + Uri.EscapeDataString(ApplicationParameters.PMWUserName) + "&token=" + Uri.EscapeDataString(ApplicationParameters.PMWToken);
 
             String tagSerialCode = record.TagSerialCode.Trim();
 
             String fileType = record.FileType.ToLower();
 
-            url = url + "&name=" + record.FileName + "&objectType=" + fileType;
+            url = url + "&name=" + Uri.EscapeDataString(record.FileName) + "&objectType=" + Uri.EscapeDataString(fileType);
 
-            url = url + "&objectSourceID=" + tagSerialCode;
+            url = url + "&objectSourceID=" + Uri.EscapeDataString(tagSerialCode);
 
             byte[] fileBytes = File.ReadAllBytes(record.FilePath);
 
-            Log.WriteMessage("Server URL", url.Replace("&token=" + ApplicationParameters.PMWToken, "&token=****"), false);
+            Log.WriteMessage("Server URL", url.Replace("&token=" + Uri.EscapeDataString(ApplicationParameters.PMWToken), "&token=****"), false);
 
             try
             {
@@ -228,14 +229,14 @@ namespace PM7.Service
                 request.ContentType = @"application/pdf";
 
 
-                Stream requestStream = request.GetRequestStream();
+                using Stream requestStream = request.GetRequestStream();
 
                 requestStream.Write(fileBytes, 0, fileBytes.Length);
 
                 requestStream.Close();
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
-                StreamReader sr = new StreamReader(response.GetResponseStream());
+                using StreamReader sr = new StreamReader(response.GetResponseStream());
                 string returnvalue = sr.ReadToEnd();
 
 
@@ -263,7 +264,8 @@ namespace PM7.Service
                 }
                 else
                 {
-                    StreamReader sr = new StreamReader(exception.Response.GetResponseStream());
+                    using WebResponse errorResponse = exception.Response;
+                    using StreamReader sr = new StreamReader(errorResponse.GetResponseStream());
                     responseMessage = sr.ReadToEnd(); //get detail
                 }
 

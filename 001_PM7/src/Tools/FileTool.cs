@@ -16,7 +16,8 @@ namespace PM7.Tools
             
             else if (!File.Exists(filePath))
             {
-                if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+                // A bare file name has no directory part to create.
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 }

@@ -240,17 +240,17 @@ namespace PM7.Tools
             String minuteLabel = "minute";
             String secondLabel = "second";
 
-            if (time.Minutes == 0) 
+            if ((int)time.TotalMinutes == 0) 
             { 
                 minuteLabel = "";
             }
-            else if (time.Minutes == 1)
+            else if ((int)time.TotalMinutes == 1)
             {
                 minuteLabel = " 1 minute";
             }
             else
             {
-                minuteLabel = " " + time.Minutes + " minutes";
+                minuteLabel = " " + (int)time.TotalMinutes + " minutes";
             }
 
 

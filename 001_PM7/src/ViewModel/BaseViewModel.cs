@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 
 namespace PM7.ViewModel
 {
@@ -8,34 +9,11 @@ namespace PM7.ViewModel
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public void RaisePropertyChanged()
-        {
-            if (PropertyChanged != null)
-            {
-                //All property setter names are the same as their pair public variable, expect they are preceeded with the word "set_".  Trim the set_ so we dont have to hard code dozens of property names                
-                StackFrame frame = new StackFrame(1);
-                var method = frame.GetMethod();
-                // Must be called directly from a property setter. Frame 1 is that setter, and
-                // dropping its first four characters ("set_") leaves the property name, so
-                // set_Caption gives Caption. Called from any other method, the name comes out
-                // wrong.
-                string propertyName = method.Name.Substring(4); //set_XYZ  we need the XYZ.     Where XYZ is a propertySetter 
-                try
-                {
-                    PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-                }
-                catch (Exception ex)
-                {
-                    string message = ex.Message;
-                }
-
-            }
-        }
-
         /// <summary>
-        /// Use this overload anywhere other than inside a setter.
+        /// Called from a property setter without a name, the compiler passes that property's
+        /// name. Anywhere else, pass the name.
         /// </summary>
-        public void RaisePropertyChanged(string propertyName)
+        public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             if (PropertyChanged != null)
             {

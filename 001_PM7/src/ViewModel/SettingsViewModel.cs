@@ -666,11 +666,10 @@ namespace PM7.ViewModel
                 SMTPUsername = EmailAddress;
             }
 
-            // The program holds the password encrypted, as the screens save it and its readers
-            // decrypt it. One written by hand in plain text is encrypted here and stored so.
+            // The file holds the password encrypted and the program holds it decrypted. One written
+            // by hand in plain text is kept as it is and stored encrypted.
             if (!IsEncrypted(Password))
             {
-                Password = StringTool.EncryptData(Password);
                 SetValue(DefaultSettings.Password, StringTool.EncryptData(Password), filePath);
             }
             else

@@ -30,11 +30,11 @@ namespace Selnorix
             {
                 return null;
             }
-            // A missing file is created first, along with its directory. An existing file is
-            // opened for append, so its earlier content is kept.
+            // A missing file is created first, along with its directory if it names one. An
+            // existing file is opened for append, so its earlier content is kept.
             if (!File.Exists(filePath))
             {
-                if (!Directory.Exists(Path.GetDirectoryName(filePath)))
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 }
@@ -243,7 +243,20 @@ namespace Selnorix
     /// </summary>
     public class RelayCommand : System.Windows.Input.ICommand
     {
-        public bool Enabled { get; set; }
+        private bool _Enabled;
+        /// <summary>
+        /// A change tells bound controls to ask CanExecute again.
+        /// </summary>
+        public bool Enabled
+        {
+            get { return _Enabled; }
+            set
+            {
+                _Enabled = value;
+                if (CanExecuteChanged != null)
+                    CanExecuteChanged(this, EventArgs.Empty);
+            }
+        }
         /// <summary>
         /// With no delegates, Enabled stays false, so CanExecute returns false and Execute does
         /// nothing.

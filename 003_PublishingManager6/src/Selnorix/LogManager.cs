@@ -210,7 +210,7 @@ namespace Selnorix
                 WriteMessage("HTTP Status Code", response.StatusCode.ToString(), true);
                 WriteMessage("HTTP Status Description", response.StatusDescription.ToString(), true);
 
-                StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
+                using StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
                 string content = reader.ReadToEnd();
                 WriteMessage("HTTP Server Response", content, true);
             }
@@ -258,7 +258,7 @@ namespace Selnorix
             LogDateTime(true);
             WriteMessage("File", filePath, true);
             WriteMessage("Status", message, true);
-            WriteLineBreak(false);
+            WriteLineBreak(true);
         }
 
         public void WriteRemoveSkipLog(string filePath, string message)

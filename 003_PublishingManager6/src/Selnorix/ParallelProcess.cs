@@ -51,8 +51,9 @@ namespace Selnorix
         public LogManager Log { get { if (_Log == null) { _Log = new LogManager(); } return _Log; } }
 
         /// <summary>
-        /// Only marks the process as Canceling; the run stops only when InternalRun calls
-        /// CheckCancelSignal, or RunCompleted turns the state into Cancelled.
+        /// Marks the process as Canceling and releases it if it waits in a pause; the run stops
+        /// only when InternalRun calls CheckCancelSignal, or RunCompleted turns the state into
+        /// Cancelled.
         /// </summary>
         public void Cancel()
         {
@@ -61,6 +62,7 @@ namespace Selnorix
                 if (_Status.ProcessTerminated)
                     return;
                 _Status.State = ParallelProcessState.Canceling;
+                _PauseSignal.Set();
             }
             DoStatusCallback();
         }
@@ -168,8 +170,10 @@ namespace Selnorix
                 if (IsSynchronous)
                     return;
 
-                // Only releases the waiting thread; CheckPauseSignal then moves the state from
-                // Paused back to Running.
+                // Releases the waiting thread; CheckPauseSignal then moves the state from Paused
+                // back to Running. A pause the worker has not reached yet is simply withdrawn.
+                if (_Status.State == ParallelProcessState.Pausing)
+                    _Status.State = ParallelProcessState.Running;
                 _PauseSignal.Set();
             }
         }
