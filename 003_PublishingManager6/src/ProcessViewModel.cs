@@ -116,15 +116,12 @@ namespace PublishingManager6
         }
 
         /// <summary>
-        /// Marks the process cancelled and releases it if it is paused, so it is not left waiting.
+        /// Marks the process cancelled; Cancel also releases it if it is paused, so it is not left
+        /// waiting.
         /// </summary>
         public Task CancelProcessAsync()
         {
-            return Task.Run(() =>
-            {
-                Process.Cancel();
-                Process.Resume();
-            });
+            return Task.Run(() => Process.Cancel());
         }
         #endregion
     }

@@ -122,7 +122,6 @@ namespace PM7.Service
                         catch (Exception ex)
                         {
                             // A file that cannot be deleted fails its record only; cleanup goes on.
-                            hasError = true;
                             Log.WriteMessage("Error", ex.Message, false);
                             ps.Increment(ProcessOutcome.Failed);
                         }

@@ -205,7 +205,8 @@ namespace PM7.Service
             }
 
             // Each value is escaped, so spaces, '&' or '#' in it stay inside its own parameter.
-            String url = _DocumentURL + "?email=" + Uri.EscapeDataString(ApplicationParameters.PMWUserName) + "&token=" + Uri.EscapeDataString(ApplicationParameters.PMWToken);
+            String token = Uri.EscapeDataString(ApplicationParameters.PMWToken);
+            String url = _DocumentURL + "?email=" + Uri.EscapeDataString(ApplicationParameters.PMWUserName) + "&token=" + token;
 
             String tagSerialCode = record.TagSerialCode.Trim();
 
@@ -217,7 +218,7 @@ namespace PM7.Service
 
             byte[] fileBytes = File.ReadAllBytes(record.FilePath);
 
-            Log.WriteMessage("Server URL", url.Replace("&token=" + Uri.EscapeDataString(ApplicationParameters.PMWToken), "&token=****"), false);
+            Log.WriteMessage("Server URL", url.Replace("&token=" + token, "&token=****"), false);
 
             try
             {

@@ -17,9 +17,10 @@ namespace PM7.Tools
             else if (!File.Exists(filePath))
             {
                 // A bare file name has no directory part to create.
-                if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
+                string folder = Path.GetDirectoryName(filePath);
+                if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                    Directory.CreateDirectory(folder);
                 }
 
                 FileStream stream = File.Create(filePath);

@@ -239,18 +239,20 @@ namespace PM7.Tools
         {
             String minuteLabel = "minute";
             String secondLabel = "second";
+            // Whole minutes, hours included.
+            int minutes = (int)time.TotalMinutes;
 
-            if ((int)time.TotalMinutes == 0) 
+            if (minutes == 0) 
             { 
                 minuteLabel = "";
             }
-            else if ((int)time.TotalMinutes == 1)
+            else if (minutes == 1)
             {
                 minuteLabel = " 1 minute";
             }
             else
             {
-                minuteLabel = " " + (int)time.TotalMinutes + " minutes";
+                minuteLabel = " " + minutes + " minutes";
             }
 
 

@@ -34,9 +34,10 @@ namespace Selnorix
             // existing file is opened for append, so its earlier content is kept.
             if (!File.Exists(filePath))
             {
-                if (!string.IsNullOrEmpty(Path.GetDirectoryName(filePath)) && !Directory.Exists(Path.GetDirectoryName(filePath)))
+                string folder = Path.GetDirectoryName(filePath);
+                if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                    Directory.CreateDirectory(folder);
                 }
                 FileStream fs =  File.Create(filePath);
                 // The stream from File.Create holds the file open. It is closed here so
