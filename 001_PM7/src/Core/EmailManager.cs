@@ -155,9 +155,6 @@ namespace PM7.Core
                     }
                     if (TryEmail(candidate, out errorMessage))
                     {
-                        var emails = candidate.MailTo.ParseEmailList();
-                        var recipientCount = emails.Count;
-
                         summary.Increment(ProcessOutcome.Processed);
                         // On success errorMessage can still carry warnings from TrySetupEmail,
                         // such as skipped invalid addresses, and they are logged as the warning.
@@ -245,7 +242,6 @@ namespace PM7.Core
             var expireDateTime = SetupManager.Settings.EmailQuotaExprireationDateTime;
 
             TimeSpan timeToExpire = expireDateTime.Subtract(DateTime.Now);
-            var remainingSeconds = timeToExpire.TotalSeconds;
             var message = " The next email will resume in " + timeToExpire.ToMinutesAndSeconds();
             message = $"You have exceeded the maximum number of emails ({SetupManager.Settings.EmailQuota}) " +
                 $"that can be sent per {timeFrequency}{message}.";
@@ -266,7 +262,6 @@ namespace PM7.Core
                 message = $"You have exceeded the maximum number of emails ({SetupManager.Settings.EmailQuota}) " +
                     $"that can be sent per {timeFrequency}{message}.";
 
-                remainingSeconds = timeToExpire.TotalSeconds;
                 if (Debugger.IsAttached)
                 {
                     // Under a debugger each one-second wait counts as 120 seconds, so a 10-minute
@@ -302,18 +297,14 @@ namespace PM7.Core
         {
             errorMessage = "";
             var now = DateTime.Now;
-            var startDateTime = SetupManager.Settings.EmailStartDateTime;
             var ExprireationDateTime = SetupManager.Settings.EmailQuotaExprireationDateTime;
-            var TimeFrequency = SetupManager.Settings.TimeFrequency;
             var remainingquota = SetupManager.Settings.RemaingQutoa;
-            var Quota = SetupManager.Settings.EmailQuota;
 
             // Once the window has expired, a new one starts from now and the quota is refilled.
             // True is returned without looking at the old remaining count. When now equals the
             // expiration exactly, neither of the first two branches matches and false is returned.
             if (now > ExprireationDateTime)
             {
-                string dateTime = now.ToString();
                 var nextExpireDateTime = now;
 
                 
@@ -330,7 +321,7 @@ namespace PM7.Core
                         break;
 
                 }   
-                SetupManager.Settings.SetValue(DefaultSettings.EmailQuotaExprireationDateTime.ToString(), nextExpiredtime.ToString(), SetupManager.GetConfigFilePath());
+                SetupManager.Settings.SetValue(DefaultSettings.EmailQuotaExprireationDateTime.ToString(), nextExpiredtime, SetupManager.GetConfigFilePath());
                 SetupManager.Settings.SetValue(DefaultSettings.RemaingQutoa, SetupManager.Settings.EmailQuota.ToString(), SetupManager.GetConfigFilePath());
                 SetupManager.Settings.RemaingQutoa = SetupManager.Settings.EmailQuota;
                 SetupManager.Settings.EmailQuotaExprireationDateTime = nextExpireDateTime;
@@ -431,8 +422,7 @@ namespace PM7.Core
                     bool EnableSSL = SetupManager.Settings.EnableSSL;
                     bool enableSMTPAuthorization = SetupManager.Settings.SMTPAuthorization;
 
-                    var settingsResut = TrySetupSMTPClient(EmailAddress, SMTPServer, SMTPUsername, Port, Password, EnableSSL, enableSMTPAuthorization);
-                    if (!settingsResut)
+                    if (!TrySetupSMTPClient(EmailAddress, SMTPServer, SMTPUsername, Port, Password, EnableSSL, enableSMTPAuthorization))
                     {
                         errorMessage = "SMTP setup failed. Email:" + EmailAddress + " SMTP Server:" + SMTPServer + " Port:" + Port;
                         return false;

@@ -104,7 +104,7 @@ namespace PM7.Core {
                         break;
                 }
             } catch (Exception ex) {
-                ErrorMessage = ex.Message.ToString();
+                ErrorMessage = ex.Message;
 
                 return false;
             }

@@ -12,7 +12,7 @@ namespace PM7.Core {
         private const char ManifestSplitterChar = '|';
         private const string AlphaTestHeader = "AlphaTest";
         private const string RevisionHeader = "Revision";
-        private const string VisionHeader = "Version";
+        private const string VersionHeader = "Version";
         private const string SourceHeader = "Source";
         private const string DestinationHeader = "Destination";
         private const string ProtocolHeader = "Protocol";
@@ -165,16 +165,16 @@ namespace PM7.Core {
                 // is not a header, and that line becomes the first record.
                 TextReader textReader = new StreamReader(manifest);
                 // parsing the first content
-                string stream = ReadManifestHeader(textReader);
+                string line = ReadManifestHeader(textReader);
 
                 // Reading stops at the first empty line or at end of file. Lines after a blank
                 // line are never parsed.
-                while (!string.IsNullOrEmpty(stream)) {
+                while (!string.IsNullOrEmpty(line)) {
                     ManifestRecord manifestRecord = new ManifestRecord();
                     try {
                         // Records take Destination and Revision from the header, so every header
                         // line has to come before the first record.
-                        manifestRecord.Parse(stream, Destination, Revision, ApplicationParameters.UserName);
+                        manifestRecord.Parse(line, Destination, Revision, ApplicationParameters.UserName);
                     } catch (Exception ex) {
                         textReader.Close();
                         // A failed read keeps no records, so a later read parses the file again.
@@ -188,7 +188,7 @@ namespace PM7.Core {
                     if (!manifestRecord.HasAction(UploadAction.Ignore)) {
                         ManifestRecords.Add(manifestRecord);
                     }
-                    stream = textReader.ReadLine();
+                    line = textReader.ReadLine();
                 }
                 // Hero is queued to run by default only when the header added no destination or
                 // task and Revision is 0 or was never given.
@@ -245,7 +245,7 @@ namespace PM7.Core {
                         }
                         break;
 
-                    case VisionHeader:
+                    case VersionHeader:
                         Version = words[1];
                         break;
 

@@ -103,8 +103,8 @@ namespace PM7.Core
         {
             get
             {
-                string roaming = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string myFolder = Path.Combine(roaming, FolderName);
+                string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                string myFolder = Path.Combine(localAppData, FolderName);
                 if (!Directory.Exists(myFolder))
                 {
                     Directory.CreateDirectory(myFolder);
@@ -281,7 +281,7 @@ namespace PM7.Core
                         {
                             if (Default_Settings.ContainsKey(item))
                             {
-                                string value = Default_Settings[item].ToString();
+                                string value = Default_Settings[item];
 
                                 xw.WriteElementString(prop, value);
                             }

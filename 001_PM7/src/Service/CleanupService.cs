@@ -24,7 +24,7 @@ namespace PM7.Service
         #endregion Constructor
 
         #region Constants
-        const string PWM_COMPLETE_MESSAGE = "Cleanup Server Complete";
+        const string CLEANUP_COMPLETE_MESSAGE = "Cleanup Server Complete";
         #endregion Constants
 
         #region Implementation
@@ -132,7 +132,7 @@ namespace PM7.Service
             }
             IsRunning = false;
             LogProcessSummary(ps);
-            UpdateMessage(PWM_COMPLETE_MESSAGE);
+            UpdateMessage(CLEANUP_COMPLETE_MESSAGE);
         }
         #endregion Public methods
 

@@ -81,7 +81,7 @@ namespace PM7.Service
 
         public void ShowConfirmDialog(String title, String message)
         {
-            System.Windows.MessageBoxResult results = System.Windows.MessageBox.Show(message, title, System.Windows.MessageBoxButton.OK);      
+            System.Windows.MessageBox.Show(message, title, System.Windows.MessageBoxButton.OK);      
         }
 
         public void RegisterMainContainer(ContentControl container)

@@ -326,7 +326,7 @@ namespace PM7.ViewModel
                 // sending or neither throws.
                 EnableTestEmailButton = false;
                 // The test mail goes from and to the configured address itself.
-                bool isSend = await manager.TryEmail(
+                await manager.TryEmail(
 
                   mailTo: EmailAddress,
                   mailFrom: EmailAddress,
@@ -622,10 +622,10 @@ namespace PM7.ViewModel
             XDocument xdoc = XDocument.Load(filePath);
 
 
-            var el = xdoc.Root.Element(name.ToString());
+            var el = xdoc.Root.Element(name);
             if (el == null)
             {
-                xdoc.Root.Add(new XElement(name.ToString(), value));
+                xdoc.Root.Add(new XElement(name, value));
             }
 
             else

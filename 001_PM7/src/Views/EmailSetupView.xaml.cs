@@ -69,9 +69,8 @@ namespace PM7.Views
 
         private void EmailBatch_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            int erroks;
             // Typed text that does not parse as an int is swallowed.
-            if (!int.TryParse(e.Text, out erroks))
+            if (!int.TryParse(e.Text, out _))
                 e.Handled = true;
         }
 
