@@ -66,9 +66,9 @@ namespace PublishingManager5
 
         private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            string t = e.Exception.Message.ToString() + System.Environment.NewLine + e.Exception.StackTrace;
+            string message = e.Exception.Message + System.Environment.NewLine + e.Exception.StackTrace;
 
-            MessageBox.Show(t, "Unexpected Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            MessageBox.Show(message, "Unexpected Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             // Marking it handled keeps the application running after the dialog instead of
             // terminating.
             e.Handled = true;

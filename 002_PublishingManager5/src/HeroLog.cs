@@ -188,9 +188,9 @@ namespace PublishingManager5
         }
 
 
-        public  void WriteUploadRetryMessage(string Try)
+        public  void WriteUploadRetryMessage(string attempt)
         {
-             WriteMessage("Connection Retry", Try,true);
+             WriteMessage("Connection Retry", attempt,true);
         }
     }
 }

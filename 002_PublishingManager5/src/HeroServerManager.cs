@@ -45,15 +45,15 @@ namespace PublishingManager5
               _WebRequest.Method = "POST";
 
               //Convert data string to byte array
-              byte[] byte1 = Encoding.UTF8.GetBytes(inputData);
+              byte[] inputBytes = Encoding.UTF8.GetBytes(inputData);
 
               //Set the content type of the data being posted.
               _WebRequest.ContentType = "application/x-www-form-urlencoded";
               //Set the content length of the string being posted.
-              _WebRequest.ContentLength = byte1.Length;
+              _WebRequest.ContentLength = inputBytes.Length;
 
               Stream RequestStream = _WebRequest.GetRequestStream();
-              RequestStream.Write(byte1, 0, byte1.Length);
+              RequestStream.Write(inputBytes, 0, inputBytes.Length);
               RequestStream.Close();
 
               _WebResponse = (HttpWebResponse)_WebRequest.GetResponse();

@@ -12,23 +12,23 @@ namespace PublishingManager5
         /// Logs the manifest details and the number of Hero and email candidates at the start of a
         /// run. The program version is a fixed string.
         /// </summary>
-        public void WriteLogHeader(ManifestManager manifestviewModel,int fTPNumber,int emailNumber)
+        public void WriteLogHeader(ManifestManager manifestManager,int heroNumber,int emailNumber)
         {
             WriteMessage("Program Version", "Publishing Manager 5 2015.4 Build 9", true);
-            WriteMessage("Launched From", manifestviewModel.Version, true);
-            WriteMessage("Manifest Revision", manifestviewModel.Revision.ToString(), true);
-            WriteMessage("Manifest", manifestviewModel.FilePath, true);
-            WriteMessage("Hero Candidates", fTPNumber.ToString(), true);
+            WriteMessage("Launched From", manifestManager.Version, true);
+            WriteMessage("Manifest Revision", manifestManager.Revision.ToString(), true);
+            WriteMessage("Manifest", manifestManager.FilePath, true);
+            WriteMessage("Hero Candidates", heroNumber.ToString(), true);
             WriteMessage("Email Candidates", emailNumber.ToString(), true);
-            WriteMessage("Time", (System.DateTime.Now.ToString(DateTimeFormat).ToString()), true);
-            WriteMessage("UTC Time", (System.DateTime.UtcNow.ToString(DateTimeFormat).ToString()), true);
+            WriteMessage("Time", System.DateTime.Now.ToString(DateTimeFormat), true);
+            WriteMessage("UTC Time", System.DateTime.UtcNow.ToString(DateTimeFormat), true);
             WriteLineBreak(true);
         }
 
         public void WriteStatus(string status)
         {
             WriteHeader(status,true);
-            WriteMessage("Time", System.DateTime.Now.ToString(DateTimeFormat).ToString(),true);
+            WriteMessage("Time", System.DateTime.Now.ToString(DateTimeFormat),true);
             WriteLineBreak(true);
         }
 

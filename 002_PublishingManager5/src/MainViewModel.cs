@@ -84,8 +84,7 @@ namespace PublishingManager5
 
 		public bool HasManifestParameter()
 		{
-			bool flag = !string.IsNullOrEmpty(ApplicationParameters.ManifestPath);
-			if (flag)
+			if (!string.IsNullOrEmpty(ApplicationParameters.ManifestPath))
 			{
 				return true;
 			}

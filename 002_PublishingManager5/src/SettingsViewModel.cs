@@ -411,10 +411,10 @@ namespace PublishingManager5
         public void SetValue(string name, string value, string filePath)
         {
             System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Load(filePath);
-            System.Xml.Linq.XElement element = doc.Root.Element(name.ToString());
+            System.Xml.Linq.XElement element = doc.Root.Element(name);
             if (element == null)
             {
-                doc.Root.Add(new System.Xml.Linq.XElement(name.ToString(), value));
+                doc.Root.Add(new System.Xml.Linq.XElement(name, value));
             }
             else
             {

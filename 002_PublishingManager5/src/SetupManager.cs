@@ -238,8 +238,7 @@ namespace PublishingManager5
                     // Write Config Elements.
                     foreach (var item in (Settings[])Enum.GetValues(typeof(Settings)))
                     {
-                        var step = item;
-                        var key = step.ToString();
+                        var key = item.ToString();
 
                         // 2019/09/18 修改　這裡應該要使用來源檔裡面的文字，不應該用登錄檔裡面的文字
                         try

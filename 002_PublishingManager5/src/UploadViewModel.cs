@@ -137,8 +137,8 @@ namespace PublishingManager5
 				if (this._UploadProcess == null)
 				{
 					this._UploadProcess = new UploadProcess();
-					this._UploadProcess.ManifestProgressCallback.SetCallback(new Action<ManifestSummary>(this.UploadManifestStatusChanged));
-					this._UploadProcess.FileProgressCallback.SetCallback(new Action<FileSummary>(this.UploadFileProgressChanged));
+					this._UploadProcess.ManifestProgressCallback.SetCallback(this.UploadManifestStatusChanged);
+					this._UploadProcess.FileProgressCallback.SetCallback(this.UploadFileProgressChanged);
 				}
 				return this._UploadProcess;
 			}
@@ -189,7 +189,7 @@ namespace PublishingManager5
 			{
 				if (this._RunCommand == null)
 				{
-					this._RunCommand = new RelayCommand(new Action<object>(this.ManuallyRun));
+					this._RunCommand = new RelayCommand(this.ManuallyRun);
 				}
 				return this._RunCommand;
 			}
@@ -206,7 +206,7 @@ namespace PublishingManager5
 			{
 				if (this._CloseCommand == null)
 				{
-					this._CloseCommand = new RelayCommand(new Action<object>(this.Close));
+					this._CloseCommand = new RelayCommand(this.Close);
 				}
 				return this._CloseCommand;
 			}
@@ -223,7 +223,7 @@ namespace PublishingManager5
 			{
 				if (this._PauseCommand == null)
 				{
-					this._PauseCommand = new RelayCommand(new Action<object>(this.Pause));
+					this._PauseCommand = new RelayCommand(this.Pause);
 				}
 				return this._PauseCommand;
 			}
@@ -240,7 +240,7 @@ namespace PublishingManager5
 			{
 				if (this._ResumeCommand == null)
 				{
-					this._ResumeCommand = new RelayCommand(new Action<object>(this.Resume));
+					this._ResumeCommand = new RelayCommand(this.Resume);
 				}
 				return this._ResumeCommand;
 			}
@@ -257,7 +257,7 @@ namespace PublishingManager5
 			{
 				if (this._SkipWaitingCommand == null)
 				{
-					this._SkipWaitingCommand = new RelayCommand(new Action<object>(this.SkipWaiting));
+					this._SkipWaitingCommand = new RelayCommand(this.SkipWaiting);
 				}
 				return this._SkipWaitingCommand;
 			}
@@ -274,7 +274,7 @@ namespace PublishingManager5
 			{
 				if (this._StopWaitingCommand == null)
 				{
-					this._StopWaitingCommand = new RelayCommand(new Action<object>(this.StopWaiting));
+					this._StopWaitingCommand = new RelayCommand(this.StopWaiting);
 				}
 				return this._StopWaitingCommand;
 			}
@@ -291,7 +291,7 @@ namespace PublishingManager5
 			{
 				if (this._EmailSetupCommand == null)
 				{
-					this._EmailSetupCommand = new RelayCommand(new Action<object>(this.SetupEmail));
+					this._EmailSetupCommand = new RelayCommand(this.SetupEmail);
 				}
 				return this._EmailSetupCommand;
 			}
@@ -308,7 +308,7 @@ namespace PublishingManager5
 			{
 				if (this._SetupCommand == null)
 				{
-					this._SetupCommand = new RelayCommand(new Action<object>(this.Setup));
+					this._SetupCommand = new RelayCommand(this.Setup);
 				}
 				return this._SetupCommand;
 			}
@@ -325,7 +325,7 @@ namespace PublishingManager5
 			{
 				if (this._ViewLogCommand == null)
 				{
-					this._ViewLogCommand = new RelayCommand(new Action<object>(this.Viewlog));
+					this._ViewLogCommand = new RelayCommand(this.Viewlog);
 				}
 				return this._ViewLogCommand;
 			}
@@ -342,7 +342,7 @@ namespace PublishingManager5
 			{
 				if (this._ViewErrorLogCommand == null)
 				{
-					this._ViewErrorLogCommand = new RelayCommand(new Action<object>(this.ViewErrorLog));
+					this._ViewErrorLogCommand = new RelayCommand(this.ViewErrorLog);
 				}
 				return this._ViewErrorLogCommand;
 			}
@@ -359,7 +359,7 @@ namespace PublishingManager5
 			{
 				if (this._HelpCommand == null)
 				{
-					this._HelpCommand = new RelayCommand(new Action<object>(this.Help));
+					this._HelpCommand = new RelayCommand(this.Help);
 				}
 				return this._HelpCommand;
 			}
@@ -561,18 +561,18 @@ namespace PublishingManager5
 			// Only the minute and second parts are shown. 125 s gives "2 minutes 5 seconds", and
 			// 3700 s gives Minutes 1, Seconds 40, so hours drop out of the text. A zero part is
 			// left empty.
-			TimeSpan timeSpan = TimeSpan.FromSeconds((double)this.SecondsLeft);
-			string str = "";
+			TimeSpan timeSpan = TimeSpan.FromSeconds(this.SecondsLeft);
+			string minutesText = "";
 			if (timeSpan.Minutes > 0)
 			{
-				str = StringTool.PuralString(timeSpan.Minutes, "minute", "");
+				minutesText = StringTool.PuralString(timeSpan.Minutes, "minute", "");
 			}
-			string str1 = "";
+			string secondsText = "";
 			if (timeSpan.Seconds > 0)
 			{
-				str1 = StringTool.PuralString(timeSpan.Seconds, "second", "");
+				secondsText = StringTool.PuralString(timeSpan.Seconds, "second", "");
 			}
-			this.Header = string.Concat(this._PauseTypeLabel, str, " ", str1);
+			this.Header = string.Concat(this._PauseTypeLabel, minutesText, " ", secondsText);
 			this.TileStatus.TileMessage = this.Header;
 			// Uses <= rather than == because the 60-second debugger step can jump past zero.
 			if (this.SecondsLeft <= 0)
@@ -625,17 +625,16 @@ namespace PublishingManager5
 			TaskViewModel taskViewModel;
 			if (this.TaskStatus.Count > 0)
 			{
-				ObservableCollection<TaskViewModel> taskStatus = this.TaskStatus;
-				taskViewModels = taskStatus.Where<TaskViewModel>((TaskViewModel s) => {
+				taskViewModels = this.TaskStatus.Where(s => {
 					if (s.TaskType != status.TaskType)
 					{
 						return false;
 					}
 					return s.CompletePercentage != 100;
 				});
-				if (taskViewModels.Count<TaskViewModel>() == 1)
+				if (taskViewModels.Count() == 1)
 				{
-					taskViewModel = taskViewModels.FirstOrDefault<TaskViewModel>();
+					taskViewModel = taskViewModels.FirstOrDefault();
 					taskViewModel.CompletePercentage = status.CompletePercentage;
 					taskViewModel.TaskStatus = status.TaskStatus;
 					taskViewModel.TileMessage = status.TileMessage;
@@ -699,7 +698,7 @@ namespace PublishingManager5
 						{
 							this.timer = new DispatcherTimer();
 							this.timer.Interval = TimeSpan.FromSeconds(1);
-							this.timer.Tick += new EventHandler(this.RefreshCountDownTimer);
+							this.timer.Tick += this.RefreshCountDownTimer;
 						}
 						this.timer.Start();
 						this.ResumeCaption = string.Concat(new object[] { this.RESUME_CAPTION, "(", this._CurrentRetry, "/", this._MaxConnectionRetry, ")" });
@@ -730,7 +729,7 @@ namespace PublishingManager5
 		{
 			this.ShowLog = true;
 			this.ShowErrorLog = true;
-			if (summary.TaskList != null && summary.TaskList.Count<TaskViewModel>() > 0)
+			if (summary.TaskList != null && summary.TaskList.Count() > 0)
 			{
 				if (this.TaskStatus == null)
 				{
@@ -738,9 +737,9 @@ namespace PublishingManager5
 				}
 				if (summary.TaskList != null)
 				{
-					foreach (TaskViewModel taskList in (IEnumerable<TaskViewModel>)summary.TaskList)
+					foreach (TaskViewModel task in summary.TaskList)
 					{
-						this.TaskStatus.Add(taskList);
+						this.TaskStatus.Add(task);
 					}
 				}
 			}
@@ -871,9 +870,7 @@ namespace PublishingManager5
 		private void Close(object parameter)
 		{
 			ViewService viewService = new ViewService();
-			int num = viewService.ShowDialog();
-			// 6 is the numeric value of MessageBoxResult.Yes.
-			if (num == 6)
+			if (viewService.ShowDialog() == (int)System.Windows.MessageBoxResult.Yes)
 			{
 				// The log is written before Environment.Exit, which ends the process immediately.
 				this.UploadProcess.LogHelper.WriteLineBreak(true);

@@ -37,10 +37,10 @@ namespace PublishingManager5.Tool
                 this.ErrorMessage = "Empty response from server";
                                 return false;
             }
-            string[] tmp = resultLine.Split('|');
+            string[] fields = resultLine.Split('|');
             // At least four '|' fields are required, because the PASS branch reads index 2 and the
             // other branches read index 3.
-            if (tmp.Length < 4)
+            if (fields.Length < 4)
             {
                 this.ErrorMessage = "The server response is not in correct format.";
                 return false;
@@ -48,7 +48,7 @@ namespace PublishingManager5.Tool
                     ConnectionCase localTokenPassFailCode;
                     // Enum.TryParse is case-sensitive. It also accepts numeric text, so an
                     // undefined number passes here and lands in the default branch.
-                    if (!Enum.TryParse<ConnectionCase>(tmp[0].Trim(), out localTokenPassFailCode))
+                    if (!Enum.TryParse<ConnectionCase>(fields[0].Trim(), out localTokenPassFailCode))
                     {
                         this.ErrorMessage = "The server response is not in correct format.";
                         return false;
@@ -58,21 +58,21 @@ namespace PublishingManager5.Tool
             {
                 case ConnectionCase.PASS:
                     // The token is taken from the third field.
-                    this.Token = tmp[2].Trim();
+                    this.Token = fields[2].Trim();
                     break;
                 // Waiting still returns true, but it fills ErrorMessage, so HasError is true as
                 // well. WaitingTime stays 0 when the third field is not an integer.
                 case ConnectionCase.Waiting:
-                    this.ErrorMessage = tmp[3].Trim();
+                    this.ErrorMessage = fields[3].Trim();
                             int waitingTime = 0;
-                            if (Int32.TryParse(tmp[2].Trim(), out waitingTime))
+                            if (Int32.TryParse(fields[2].Trim(), out waitingTime))
                             {
                                 this.WaitingTime = waitingTime;
                             }
                     break;
                 // Any other code returns false, with the fourth field as the message.
                 default: //failed or Empty data.
-                    this.ErrorMessage = tmp[3].Trim();
+                    this.ErrorMessage = fields[3].Trim();
                     return false;
                 }
             }
@@ -80,7 +80,7 @@ namespace PublishingManager5.Tool
             {
                 // Read and stream errors end up here too, and return false with the exception
                 // message.
-                this.ErrorMessage = ex.Message.ToString();
+                this.ErrorMessage = ex.Message;
                 
                 return false;
             }

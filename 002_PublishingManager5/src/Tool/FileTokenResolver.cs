@@ -75,10 +75,10 @@ namespace PublishingManager5.Tool
         public bool TryParse(Stream rawData, out string errorMessage)
         {
             errorMessage = "";
-            var result = 0;
+            var code = 0;
             try
             {
-                FileTokenCase test;
+                FileTokenCase tokenCase;
                 StreamReader reader = new StreamReader(rawData, Encoding.UTF8);
                 
                 RawData = reader.ReadToEnd();
@@ -89,41 +89,41 @@ namespace PublishingManager5.Tool
                     FileTokenCode = FileTokenCase.EmptyResponse;
                     return false;
                 }
-                var resultString = RawData.Split(ParseSplitter);
-                if (resultString.Length < 4)
+                var fields = RawData.Split(ParseSplitter);
+                if (fields.Length < 4)
                 {
                     errorMessage = "The server response is not in correct format." + RawData;
                     FileTokenCode = FileTokenCase.JunkResponse;
                     return false;
                 }
-                // result is forced to int because of enum type
-                if (!int.TryParse(resultString[0].Trim(), out result))
+                // code is forced to int because of enum type
+                if (!int.TryParse(fields[0].Trim(), out code))
                 {
                     errorMessage = "Cannnot resolve upload authorization token - the server's response contains non-numeric data or response is empty";
                     return false;
                 }
                 // Enum.TryParse accepts any integer text, even one with no named member, so this
                 // check only fails in unusual cases; such a code falls to the default branch.
-                if (!Enum.TryParse<FileTokenCase>(result.ToString(), out test))
+                if (!Enum.TryParse<FileTokenCase>(code.ToString(), out tokenCase))
                 {
                     errorMessage = "The server response is not in correct format." + RawData;
                     FileTokenCode = FileTokenCase.JunkResponse;
                     return false;
                 }
-                FileTokenCode = test;
+                FileTokenCode = tokenCase;
 
                 switch (FileTokenCode)
                 {
                     case FileTokenCase.PASS:
-                        FileToken = resultString[2].Trim();
+                        FileToken = fields[2].Trim();
                         return true;
                     case FileTokenCase.ReceivedAndProcessed:
                         // Here the message part is returned through errorMessage although the call
                         // reports success.
-                        errorMessage = resultString[3].Trim();
+                        errorMessage = fields[3].Trim();
                         return true;
                     default:
-                        errorMessage = resultString[3].Trim();
+                        errorMessage = fields[3].Trim();
                         return false;
                 }
             }

@@ -12,7 +12,7 @@ namespace PublishingManager5.Tool
     {
         private static string _Symbol = ": ";
         private static string FileDateTimeFormat = "yyyy-MM-dd HH-mm-ss";
-        private static string PublishFileName = " Full Log.TXT";
+        private static string FullLogName = " Full Log.TXT";
         private static string ErrorLogName = " Error Log.TXT";
         private static string ManifestLogName = " Manifest Log.TXT";
 
@@ -53,8 +53,7 @@ namespace PublishingManager5.Tool
 
         public void WriteHeader (string header, bool toAlllogs)
         {
-            string str = header.ToUpper();
-            WriteMessage(str,toAlllogs);
+            WriteMessage(header.ToUpper(),toAlllogs);
         }
 
         /// <summary>
@@ -70,29 +69,29 @@ namespace PublishingManager5.Tool
             }
 
             // Logs go in a "Log" folder next to the manifest.
-            string filePath = Path.GetDirectoryName(fileFullPath) + "\\Log\\";
+            string logFolderPath = Path.GetDirectoryName(fileFullPath) + "\\Log\\";
 
-            if (!Directory.Exists(filePath))
+            if (!Directory.Exists(logFolderPath))
             {
-                Directory.CreateDirectory(filePath);
+                Directory.CreateDirectory(logFolderPath);
             }
 
-            string _FullLogPath = filePath + System.DateTime.Now.ToString(FileDateTimeFormat) + PublishFileName;
-            string _ErrorLogPath = filePath + System.DateTime.Now.ToString(FileDateTimeFormat) + ErrorLogName;
-            string _ManifestPath = filePath + System.DateTime.Now.ToString(FileDateTimeFormat) + ManifestLogName;
+            string fullLogPath = logFolderPath + System.DateTime.Now.ToString(FileDateTimeFormat) + FullLogName;
+            string errorLogPath = logFolderPath + System.DateTime.Now.ToString(FileDateTimeFormat) + ErrorLogName;
+            string manifestCopyPath = logFolderPath + System.DateTime.Now.ToString(FileDateTimeFormat) + ManifestLogName;
 
             // The static paths are set before the files are created, so later writes go to this
             // run's files.
-            SetLogFilePath( _FullLogPath);
-            SetErrorLogFilePath(_ErrorLogPath);
+            SetLogFilePath( fullLogPath);
+            SetErrorLogFilePath(errorLogPath);
 
-            CreateTextFile(_FullLogPath);
-            CreateTextFile(_ErrorLogPath);
+            CreateTextFile(fullLogPath);
+            CreateTextFile(errorLogPath);
             try
             {
                 // A copy of the manifest is kept beside the logs. This throws if the target
                 // already exists, and in that case a message box is shown and false is returned.
-                System.IO.File.Copy(fileFullPath, _ManifestPath);
+                System.IO.File.Copy(fileFullPath, manifestCopyPath);
                 LogProgramStart();
                 return true;
             }

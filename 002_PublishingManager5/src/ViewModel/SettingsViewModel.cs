@@ -230,10 +230,10 @@ namespace PublishingManager5.ViewModel
         public void SetValue(string name, string value, string filePath)
         {
             XDocument xdoc = XDocument.Load(filePath);
-            XElement xele = xdoc.Root.Element(name.ToString());
+            XElement xele = xdoc.Root.Element(name);
             if (xele == null)
             {
-                xdoc.Root.Add(new XElement(name.ToString(), value));
+                xdoc.Root.Add(new XElement(name, value));
             }
             else
             {

@@ -90,7 +90,7 @@ namespace PublishingManager5.Views
         {
             if (string.IsNullOrEmpty(this.SMTPPort.Text))
             {
-                MessageBoxResult result = MessageBox.Show("The port number can not be empty", "Error");
+                MessageBox.Show("The port number can not be empty", "Error");
             }
         }
 
