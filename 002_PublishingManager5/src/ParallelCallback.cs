@@ -69,7 +69,7 @@ namespace Selnorix
                 }
                 else
                 {
-                    Process._ParentContext.Post(AsynchronousCallback,parameter);
+                    Process.ParentContext.Post(AsynchronousCallback,parameter);
                 }
             }
 

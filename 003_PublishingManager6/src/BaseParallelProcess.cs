@@ -96,42 +96,42 @@ namespace PublishingManager6
 
         public void UpdateUploadProcess(ProcessKind processKind, TaskStatus taskStatus, string message, ProcessSummary summary)
         {
-            TaskSummary processSummary = new TaskSummary();
-            processSummary.ProcessKind = processKind;
-            processSummary.Status = taskStatus.ToString();
-            processSummary.Message = message;
+            TaskSummary taskSummary = new TaskSummary();
+            taskSummary.ProcessKind = processKind;
+            taskSummary.Status = taskStatus.ToString();
+            taskSummary.Message = message;
             // With no candidates, the progress text stays empty rather than showing "0/0".
             if (summary.Total == 0)
             {
-                processSummary.ProgressText = "";
+                taskSummary.ProgressText = "";
             }
             else
             {
-                processSummary.ProgressText = summary.Processed + "/" + summary.Total;
+                taskSummary.ProgressText = summary.Processed + "/" + summary.Total;
             }
 
-            processSummary.CompletePercentage = summary.PercentCompleted();
-            DoFileProgressCallBack(processSummary);
+            taskSummary.CompletePercentage = summary.PercentCompleted();
+            DoFileProgressCallBack(taskSummary);
         }
 
         public void UpdateUploadProcess(ProcessKind processKind, TaskStatus taskStatus, string message, ProcessSummary summary, int waitingSeconds)
         {
-            TaskSummary processSummary = new TaskSummary();
-            processSummary.ProcessKind = processKind;
-            processSummary.Status = taskStatus.ToString();
-            processSummary.Message = message;
-            processSummary.WaitingTime = waitingSeconds;
+            TaskSummary taskSummary = new TaskSummary();
+            taskSummary.ProcessKind = processKind;
+            taskSummary.Status = taskStatus.ToString();
+            taskSummary.Message = message;
+            taskSummary.WaitingTime = waitingSeconds;
 
             if (summary.Total == 0)
             {
-                processSummary.ProgressText = "";
+                taskSummary.ProgressText = "";
             }
             else
             {
-                processSummary.ProgressText = summary.Processed + "/" + summary.Total;
+                taskSummary.ProgressText = summary.Processed + "/" + summary.Total;
             }
-            processSummary.CompletePercentage = summary.PercentCompleted();
-            DoFileProgressCallBack(processSummary);
+            taskSummary.CompletePercentage = summary.PercentCompleted();
+            DoFileProgressCallBack(taskSummary);
         }
 
         public ProcessSummary SummaryRecord(ProcessKind process)
@@ -287,12 +287,11 @@ namespace PublishingManager6
 
             foreach (string prefix in requiredFiles)
             {
-                string rprefix = prefix;
-                string prefixFilepath = record.GetExtensionFilePath(rprefix);
+                string prefixFilepath = record.GetExtensionFilePath(prefix);
                 bool exists = File.Exists(prefixFilepath);
                 if (exists == false)
                 {
-                    warningMessage = "File not fully processed (" + record.GetExtensionFilePath(rprefix) + ")";
+                    warningMessage = "File not fully processed (" + record.GetExtensionFilePath(prefix) + ")";
                     return false;
                 }
             }
@@ -305,8 +304,7 @@ namespace PublishingManager6
                 File.Delete(record.FilePath);
                 foreach (string prefix in requiredFiles)
                 {
-                    string rprefix = prefix;
-                    string prefixFilepath = record.GetExtensionFilePath(rprefix);
+                    string prefixFilepath = record.GetExtensionFilePath(prefix);
                     File.Delete(prefixFilepath);
                 }
 

@@ -90,7 +90,7 @@ namespace PublishingManager6
             ProcessSummary summary = process.SummaryRecord(kind);
             // Several calls reuse this as their out target, so it always holds the message from
             // the most recent one.
-            string emailed_count_message = "";
+            string resultMessage = "";
             /// If nothing to do don't log
             if (manifestRecordList.Count == 0)
             {
@@ -123,7 +123,7 @@ namespace PublishingManager6
                     PauseEmail(emailed, summary);
 
                     // Pause emailing longer if we have exceeded our hourly or daily email quota
-                    if (!HasEmailRemainingQuota(out emailed_count_message))
+                    if (!HasEmailRemainingQuota(out resultMessage))
                     {
                         // We have more emails to send
                         // but wait until the quota period expires before resuming
@@ -131,16 +131,13 @@ namespace PublishingManager6
                     }
 
                     /// Emailing...
-                    if (TryEmail(emailRecord, out emailed_count_message))
+                    if (TryEmail(emailRecord, out resultMessage))
                     {
                         // We are good, emailed log success
-                        List<string> mailto_list = EmailTool.ParseEmailList(emailRecord.MailTo);
-                        int mailto_count = mailto_list.Count;
-
                         summary.Increment(ProcessOutcome.Processed);
                         // TryEmail can return true and still report invalid addresses it dropped.
                         // Those notes are logged here as a warning.
-                        WriteEmailSucceededLog(emailRecord, "Emails sent", emailed_count_message);
+                        WriteEmailSucceededLog(emailRecord, "Emails sent", resultMessage);
                         emailed++;
 
                         // Successful email, count down our hourly or daily email quota
@@ -148,16 +145,16 @@ namespace PublishingManager6
 
                         // Successful email, check for confirmation file
                         // and write one if needed
-                        if (emailRecord.TryCreateConfirmationFile(ProcessKind.DocumentSendByEmail, out emailed_count_message))
+                        if (emailRecord.TryCreateConfirmationFile(ProcessKind.DocumentSendByEmail, out resultMessage))
                         {
-                            // emailed_count_message now holds the text from
+                            // resultMessage now holds the text from
                             // TryCreateConfirmationFile, not the send result.
-                            Log.WriteMessage("Confirmation File Created", emailed_count_message);
+                            Log.WriteMessage("Confirmation File Created", resultMessage);
                             Log.WriteLineBreak();
                         }
                         else
                         {
-                            Log.WriteMessage("Unable to Create Confirmation File", emailed_count_message);
+                            Log.WriteMessage("Unable to Create Confirmation File", resultMessage);
                             Log.WriteLineBreak();
                         }
                     }
@@ -165,7 +162,7 @@ namespace PublishingManager6
                     {
                         // Skip. Log goes to the file that stays open
                         summary.Increment(ProcessOutcome.Failed);
-                        WriteEmailFailedLog(emailRecord, emailed_count_message, "", summary);
+                        WriteEmailFailedLog(emailRecord, resultMessage, "", summary);
 
                         // keep the lable as "Sending emails"
                         process.UpdateUploadProcess(kind, Selnorix.TaskStatus.Processing, "Sending emails", summary); 
@@ -317,11 +314,9 @@ namespace PublishingManager6
         {
             errorMessage = "";
             DateTime currentDateTime = DateTime.Now;
-            DateTime startDateTime = SetupManager.Settings.EmailStartDateTime;
             DateTime quotaExpirationDateTime = SetupManager.Settings.EmailQuotaExprireationDateTime;
             TimeFrequency timeFrequency;
             int remaingQuota = SetupManager.Settings.RemaingQutoa;
-            int emailQuota = SetupManager.Settings.EmailQuota;
             string strTimeFrequency=SetupManager.Settings.TimeFrequency.ToString();
             // If the stored text is not a TimeFrequency name, timeFrequency keeps the enum's zero
             // value.
@@ -331,7 +326,6 @@ namespace PublishingManager6
             // hourly quota, expiration 10:00, now 10:15 gives a new expiration of 11:15.
             if (currentDateTime > quotaExpirationDateTime)
             {
-                string cTime = currentDateTime.ToString();
                 DateTime nextDate=currentDateTime;
                 string strquotaExprireationDateTime="";
                 switch (timeFrequency)
@@ -350,7 +344,7 @@ namespace PublishingManager6
 
                 // The new window goes to the config file as well as the in-memory settings, so a
                 // restart keeps the same expiration and count.
-                SetupManager.Settings.SetValue((Settings.EmailQuotaExprireationDateTime).ToString(),strquotaExprireationDateTime.ToString() , SetupManager.GetConfigFilePath());
+                SetupManager.Settings.SetValue((Settings.EmailQuotaExprireationDateTime).ToString(),strquotaExprireationDateTime , SetupManager.GetConfigFilePath());
                 SetupManager.Settings.SetValue(Settings.RemaingQutoa, SetupManager.Settings.EmailQuota.ToString(), SetupManager.GetConfigFilePath());                    
                 SetupManager.Settings.RemaingQutoa = SetupManager.Settings.EmailQuota;
                 SetupManager.Settings.EmailQuotaExprireationDateTime = nextDate;
@@ -747,14 +741,13 @@ namespace PublishingManager6
                     return false;
                 }
                 /// create an attachement
-                string file_path = filePath;
                 // An empty path sends the email with no attachment. Any other path, including
                 // null, must name an existing file or the record fails.
-                if (file_path != string.Empty)
+                if (filePath != string.Empty)
                 {
-                    if (File.Exists(file_path))
+                    if (File.Exists(filePath))
                     {
-                        Attachment attachment = new Attachment(file_path);
+                        Attachment attachment = new Attachment(filePath);
                         // The attachment is named after the display name plus the extension. For
                         // example, display name Report and extension pdf give Report.pdf.
                         attachment.Name = mailSubject;
@@ -768,7 +761,7 @@ namespace PublishingManager6
                     }
                     else
                     {
-                        errorMessage = "Attachment file does not exist at " + file_path;
+                        errorMessage = "Attachment file does not exist at " + filePath;
                         return false;
                     }
                 }

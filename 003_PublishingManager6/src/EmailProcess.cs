@@ -77,8 +77,8 @@ namespace PublishingManager6
         {
             Log.WriteLineBreak(true);
             Log.WriteHeader("Email Settings", true);
-            string NoServerSetMessage = "SMTP server is not set";
-            string NoEmailSetMessage = "Email account is not set";
+            string serverText = "SMTP server is not set";
+            string mailFromText = "Email account is not set";
 
             // Unset server or sender values are logged as explanatory messages rather than blank
             // lines. The port is logged as loaded.
@@ -87,18 +87,18 @@ namespace PublishingManager6
 
             if (string.IsNullOrEmpty(server) == false)
             {
-                NoServerSetMessage = server;
+                serverText = server;
             }
             if (string.IsNullOrEmpty(emailAddress) == false)
             {
-                NoEmailSetMessage = emailAddress;
+                mailFromText = emailAddress;
             }
 
-            Log.WriteMessage("SMTP Server", NoServerSetMessage, true);
+            Log.WriteMessage("SMTP Server", serverText, true);
             string port = SetupHelper.Load<string, Settings>(Settings.SMTPPort);
 
             Log.WriteMessage("Port", port, true);
-            Log.WriteMessage("Mail From", NoEmailSetMessage, true);
+            Log.WriteMessage("Mail From", mailFromText, true);
             Log.WriteLineBreak(true);
         }
 

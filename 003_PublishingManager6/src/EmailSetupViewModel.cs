@@ -617,8 +617,8 @@ namespace PublishingManager6
                 SetupManager.SetupHelper.SetValue(Settings.PausedSeconds, _PausedSeconds.ToString());
                 SetupManager.SetupHelper.SetValue(Settings.TimeFrequencey, _EmailFrequency.ToString());
                 SetupManager.SetupHelper.SetValue("EmailQuota", _EmailQuota.ToString());
-                SetupManager.SetupHelper.SetValue("ReplyMode", ReplytoValue.ToString());
-                SetupManager.SetupHelper.SetValue("CCMode", CCModeValue.ToString());
+                SetupManager.SetupHelper.SetValue("ReplyMode", ReplytoValue);
+                SetupManager.SetupHelper.SetValue("CCMode", CCModeValue);
                 SetupManager.SetupHelper.SetValue("ExternalHTMLPath", ExternalHTMLPath);
             }
         }
@@ -978,9 +978,9 @@ The mail server is temporarily unavailable
         {
             List<string> mailaddresses = GetMailList(addressee);
 
-            foreach (string ma in mailaddresses)
+            foreach (string address in mailaddresses)
             {
-                mailto.Add(ma);
+                mailto.Add(address);
             }
         }
         /// <summary>

@@ -35,12 +35,12 @@ namespace PublishingManager6
                 data = data.Substring(0, extensionIndex);                             
             }
 
-            string[] displaySeparator = data.Split(new string[]{Separator}, StringSplitOptions.None);
+            string[] parts = data.Split(new string[]{Separator}, StringSplitOptions.None);
             // Exactly one "--PUB" is required; none or several keep the whole base name as
             // DisplayName and Parameters null.
-            if(displaySeparator.Length == 2){
-                this.DisplayName = displaySeparator.FirstOrDefault();
-                string parameterString = displaySeparator.LastOrDefault();
+            if(parts.Length == 2){
+                this.DisplayName = parts.FirstOrDefault();
+                string parameterString = parts.LastOrDefault();
                 this.Parameters = parameterString.Split(new string[]{ParameterSeparator}, StringSplitOptions.RemoveEmptyEntries).ToList();
 
                 foreach(var parameter in this.Parameters)
@@ -49,8 +49,8 @@ namespace PublishingManager6
                         // Removes every "DT", then keeps text before the first dot, e.g.
                         // "DT20200501.x" gives "20200501".
                         string displayDate = parameter.Replace("DT", "");
-                        List<string> d = displayDate.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries).ToList();
-                        this.DisplayDate = d.FirstOrDefault();
+                        List<string> dateParts = displayDate.Split(new string[]{"."}, StringSplitOptions.RemoveEmptyEntries).ToList();
+                        this.DisplayDate = dateParts.FirstOrDefault();
                         break;
                     }
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using std = System.Net;
+using System.Net;
 using Selnorix;
 using PM7.Core;
 using PM7.Tools;
@@ -19,8 +19,8 @@ namespace PublishingManager6
         private const int _MaxFileUploadRetry = 3;
         private const string FTPUsername = "FTP_USERNAME";
         private const string FTPPassword = "FTP_PASSWORD";
-        // The server's addresses come from the settings file, where a run here points them at
-        // this machine. They are read once, when the manager is made for a run.
+        // The server's addresses come from the settings file. They are read once, when the
+        // manager is made for a run.
         public readonly string UserAuthorizeURL = SetupManager.SetupHelper.Load<string, Settings>(Settings.UserAuthorizeURL, "http://upload.example/UP/tokenrequest.mvc");
         public readonly string FileAuthorizeURL = SetupManager.SetupHelper.Load<string, Settings>(Settings.FileAuthorizeURL, "http://upload.example/UP/uploadrequest.mvc");
         public readonly string UploadUrlBase = SetupManager.SetupHelper.Load<string, Settings>(Settings.UploadUrlBase, "ftp://upload.example/www");
@@ -116,7 +116,7 @@ namespace PublishingManager6
 
         #region properties
 
-        public std.NetworkCredential FTPNetworkCredential { get; set; }
+        public NetworkCredential FTPNetworkCredential { get; set; }
         #endregion properties
         #endregion properties
         #region method
@@ -166,8 +166,7 @@ namespace PublishingManager6
 
                 foreach (ManifestRecord manifestRecord in records)
                 {
-                    ManifestRecord record = manifestRecord;
-                    string message = record.GenerateEOTMessage(HeroUserName);
+                    string message = manifestRecord.GenerateEOTMessage(HeroUserName);
                     if (!string.IsNullOrEmpty(message))
                     {
                         writer.WriteLine(message);
@@ -194,7 +193,7 @@ namespace PublishingManager6
             eotRecord.FileName = "System.eot.txt";
 
             int size = 0;
-            bool isSuccessful = int.TryParse(fileInfo.Length.ToString(), out size);
+            int.TryParse(fileInfo.Length.ToString(), out size);
             eotRecord.FileSize = size;
             return true;
         }
@@ -477,7 +476,7 @@ namespace PublishingManager6
                     //initialie only once
                     if (FTPNetworkCredential == null)
                     {
-                        FTPNetworkCredential = new std.NetworkCredential(FTPUsername, FTPPassword);
+                        FTPNetworkCredential = new NetworkCredential(FTPUsername, FTPPassword);
 
                     }
 
@@ -497,9 +496,9 @@ namespace PublishingManager6
                 }
 
 
-            switch (manifestRecord.UploadServerCode) // this could also be the FileTokenRepo code 99
+            switch (manifestRecord.UploadServerCode)
             { 
-                case 99:
+                case (int)FileTokenCase.PASS:
                     if (attemptCounter > _MaxFileUploadRetry)
                     {
                         Log.WriteHeader("Unable upload file to Hero Server", false);
@@ -515,7 +514,7 @@ namespace PublishingManager6
                     }
                     summary.Increment(ProcessOutcome.Processed);
                     break;
-                case 1: //the upload server already processed the file. Continue without upload
+                case (int)FileTokenCase.ReceivedAndProcessed: //the upload server already processed the file. Continue without upload
                     summary.Increment(ProcessOutcome.Skipped);
                     string confirmationFilePath="";
                     if (manifestRecord.TryCreateConfirmationFile(ProcessKind.DocumentUploadToHero, out confirmationFilePath))
@@ -575,7 +574,7 @@ namespace PublishingManager6
                     //initialie only once
                     if (FTPNetworkCredential == null)
                     {
-                        FTPNetworkCredential = new std.NetworkCredential(FTPUsername, FTPPassword);
+                        FTPNetworkCredential = new NetworkCredential(FTPUsername, FTPPassword);
 
                     }
                 }
@@ -583,7 +582,7 @@ namespace PublishingManager6
 
                 switch (manifestRecord.UploadServerCode)
                 {
-                    case 1:
+                    case (int)FileTokenCase.ReceivedAndProcessed:
                         summary.Increment(ProcessOutcome.Processed);
                         string confirmationFilePath = "";
                         if (manifestRecord.TryCreateConfirmationFile(ProcessKind.DocumentUploadToHero, out confirmationFilePath))
@@ -621,23 +620,23 @@ namespace PublishingManager6
             try
             {
                 //Create the HTTP request instance
-                std.HttpWebRequest apprvowebrequest = (std.HttpWebRequest)std.WebRequest.Create(url);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
-                apprvowebrequest.Timeout = 1000*10;//10 s
-                apprvowebrequest.Method = "POST";
+                request.Timeout = 1000*10;//10 s
+                request.Method = "POST";
 
                 //Encode ASCII
                 System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
                 //The data we are sending in bytes
                 byte[] data = encoding.GetBytes(inputData);
                 //Lenghth of Data Encoded
-                apprvowebrequest.ContentType = "application/x-www-form-urlencoded";
-                apprvowebrequest.ContentLength = data.Length;
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = data.Length;
 
                 //Now send the data to the web
-                System.IO.Stream newStream = apprvowebrequest.GetRequestStream();
+                System.IO.Stream newStream = request.GetRequestStream();
                 newStream.Write(data, 0, data.Length);
-                std.HttpWebResponse webResponse = (std.HttpWebResponse)apprvowebrequest.GetResponse();
+                HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
                 response = webResponse.GetResponseStream();
                 
                 return true;
@@ -650,9 +649,9 @@ namespace PublishingManager6
         }
 
 
-        public virtual bool TryFTPFile(string Url, string filePath, string fileId, string retry)
+        public virtual bool TryFTPFile(string Url, string filePath, string fileId, string attempt)
         {
-            std.FtpWebResponse response = null;
+            FtpWebResponse response = null;
             try
             {
 
@@ -669,7 +668,7 @@ namespace PublishingManager6
                 using FileStream fileStream = fileInfo.OpenRead();
                 // Create a request to upload the file to the specified destination
 
-                std.FtpWebRequest request = (std.FtpWebRequest)std.WebRequest.Create(Url);
+                FtpWebRequest request = (FtpWebRequest)WebRequest.Create(Url);
                 request.Credentials = FTPNetworkCredential;
                 request.Method = "STOR";
                 request.UsePassive = true;
@@ -703,7 +702,7 @@ namespace PublishingManager6
 
 
 
-                 response = (std.FtpWebResponse)request.GetResponse();
+                 response = (FtpWebResponse)request.GetResponse();
                 response.Close();
                 request.Abort();
 
@@ -712,7 +711,7 @@ namespace PublishingManager6
             catch (Exception exception)
             {
                 
-                WriteFTPConnectionError(Url, fileId, response, exception, retry);
+                WriteFTPConnectionError(Url, fileId, response, exception, attempt);
                
                 return false;
             }
@@ -727,10 +726,10 @@ namespace PublishingManager6
         // ====== Log Upload Start
         #region Hero-Connection Logging
         // Logging
-        public void LogSessionTokenResponse(HeroSessionResponse token)
+        public void LogSessionTokenResponse(HeroSessionResponse response)
         {
 
-            bool isError = !string.IsNullOrEmpty(token.ErrorMessage);
+            bool isError = !string.IsNullOrEmpty(response.ErrorMessage);
 
             LogManager log = Process.Log;
 
@@ -738,9 +737,9 @@ namespace PublishingManager6
 
             log.LogDateTime(isError);
 
-            if (isError || token.TokenPassFailCode == ConnectionCase.Waiting)
+            if (isError || response.TokenPassFailCode == ConnectionCase.Waiting)
             {
-                log.WriteMessage("Hero Server Response", token.RawData, isError);
+                log.WriteMessage("Hero Server Response", response.RawData, isError);
             }
             else
             {
@@ -751,7 +750,7 @@ namespace PublishingManager6
 
         }
 
-        public void WriteFileTokenConnectionResult(string UserAuthorizeURL, ManifestRecord record, string responseFromServer, bool logtoErrorFile, string overwriteCaption = "")
+        public void WriteFileTokenConnectionResult(string url, ManifestRecord record, string responseFromServer, bool logtoErrorFile, string overwriteCaption = "")
         {
                 Log.WriteLineBreak(logtoErrorFile);
 
@@ -764,22 +763,22 @@ namespace PublishingManager6
             Log.LogDateTime(logtoErrorFile);
             Log.WriteMessage("File", record.PhysicalFileName, logtoErrorFile);
             Log.WriteMessage("FTP Token Request", record.FileId, logtoErrorFile);
-            Log.WriteMessage("Server URL", UserAuthorizeURL, logtoErrorFile);
+            Log.WriteMessage("Server URL", url, logtoErrorFile);
             Log.WriteMessage("Server Response", responseFromServer, logtoErrorFile);
         }
 
         // Need to log the errors
-        public void WriteWebConnectionError(string UserAuthorizeURL, Exception exception)
+        public void WriteWebConnectionError(string url, Exception exception)
         {
             Log.WriteLineBreak(true);
             Log.WriteHeader("Web Connection Error", true);
             Log.LogDateTime(true);
-            Log.WriteMessage("Server URL", UserAuthorizeURL, true);
+            Log.WriteMessage("Server URL", url, true);
             Log.LogException(exception);
             Log.WriteLineBreak(true);
         }
 
-        public void WriteFTPConnectionError(string uploadURL, string fileId, std.FtpWebResponse ftpWebResponse, Exception exception, string attempt)
+        public void WriteFTPConnectionError(string uploadURL, string fileId, FtpWebResponse ftpWebResponse, Exception exception, string attempt)
         {
 
 

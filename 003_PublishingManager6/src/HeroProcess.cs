@@ -83,8 +83,7 @@ namespace PublishingManager6
                 {
                     // The upload pass and the confirm pass each open their own session, and the
                     // confirm pass runs even when the first session could not be opened.
-                    bool validMDB3File = HeroManager.OpenSession(this);
-                    if (validMDB3File)
+                    if (HeroManager.OpenSession(this))
                     {
                         try
                         {
@@ -102,8 +101,7 @@ namespace PublishingManager6
                         Manifest.Cleanup.Run();
                     }
 
-                    bool validMDB3Session = HeroManager.OpenSession(this);
-                    if (validMDB3Session)
+                    if (HeroManager.OpenSession(this))
                     {
                         try
                         {

@@ -24,7 +24,7 @@ namespace PublishingManager6
     const char ManifestSplitterChar = '|';
     const string AlphaTestHeader = @"AlphaTest";
     const string RevisionHeader = @"Revision";
-    const string VisionHeader = @"Version";
+    const string VersionHeader = @"Version";
     const string SourceHeader = @"Source";
     const string DestinationHeader = @"Destination";
     const string ProtocolHeader = @"Protocol";
@@ -119,7 +119,7 @@ namespace PublishingManager6
     }
     PM7.Service.CleanupService _Cleanup;
     /// <summary>
-    /// The removal of processed documents from these records: 001's CleanupService, which checks
+    /// The removal of processed documents from these records: PM7's CleanupService, which checks
     /// the marker of every kind a record requires. One serves the whole run, so it writes one log.
     /// </summary>
     public PM7.Service.CleanupService Cleanup
@@ -264,8 +264,7 @@ namespace PublishingManager6
           // create backup files
           foreach (var record in ManifestRecords)
           {
-            mRecord = record;
-            filePath = mRecord.FilePath;
+            filePath = record.FilePath;
             // Only the file name is kept. Records with the same name from different folders
             // overwrite each other in the backup, and the last one wins.
             destinationFile = System.IO.Path.Combine(destinationFolder, System.IO.Path.GetFileName(filePath));
@@ -326,7 +325,7 @@ namespace PublishingManager6
                 this.Revision = recordRevision;
               }
               break;
-            case VisionHeader:
+            case VersionHeader:
               this.Version = headerRecord[1];
               break;
             case SourceHeader:

@@ -30,7 +30,7 @@ namespace PublishingManager6
 
         private const string AlphaTestHeader = "AlphaTest";
         private const string RevisionHeader = "Revision";
-        private const string VisionHeader = "Version";
+        private const string VersionHeader = "Version";
         private const string SourceHeader = "Source";
         private const string DestinationHeader = "Destination";
         private const string ProtocolHeader = "Protocol";
@@ -371,18 +371,18 @@ namespace PublishingManager6
                 // The reader is closed on both return paths, and disposed if ReadManifestHeader or
                 // ReadLine throws.
                 using TextReader reader = new StreamReader(path);
-                string s = ReadManifestHeader(reader);
+                string line = ReadManifestHeader(reader);
                 ManifestRecord record;
                 // Parsing stops at the first empty line, so any records after a blank line are
                 // ignored.
-                while (!string.IsNullOrEmpty(s))
+                while (!string.IsNullOrEmpty(line))
                 {
                     record = new ManifestRecord();
                     try
                     {
                         // A record that fails to parse aborts the whole manifest; records added
                         // before it remain in ManifestRecords.
-                        record.Parse(s, Destination, Revision, ApplicationParameters.UserName);
+                        record.Parse(line, Destination, Revision, ApplicationParameters.UserName);
                     }
                     catch (Exception e)
                     {
@@ -399,7 +399,7 @@ namespace PublishingManager6
                     {
                         ManifestRecords.Add(record);
                     }
-                    s = reader.ReadLine();
+                    line = reader.ReadLine();
                 }
 
                 // When no task headers are given, revision 0 defaults to Hero; other revisions run
@@ -448,9 +448,8 @@ namespace PublishingManager6
                     string backupFilePath;
                     foreach (ManifestRecord manifestRecord in ManifestRecords)
                     {
-                        record = manifestRecord;
                         // copy
-                        currentFilePath = record.FilePath;
+                        currentFilePath = manifestRecord.FilePath;
                         backupFilePath =
                             Path.Combine(backupTimeDir, Path.GetFileName(currentFilePath));
                         // A listed file that is missing is skipped silently, with no backup and no
@@ -478,21 +477,21 @@ namespace PublishingManager6
             {
                 textReader = new StreamReader(ApplicationParameters.ManifestPath);
             }
-            string s = textReader.ReadLine();
+            string line = textReader.ReadLine();
 
             // Ends at the first line that is not a header, or at the end of the file.
-            while (s != null && s.StartsWith(HeaderCharacter))
+            while (line != null && line.StartsWith(HeaderCharacter))
             {
 
                 // The leading "#" and "-" characters are removed before splitting on "|", so
                 // "# Revision | 3" becomes " Revision " and " 3"; the surrounding spaces remain, so
                 // such a line matches no case. A "-" inside a value is kept.
                 string[] headerArray =
-                    s.TrimStart(HeaderCharacter[0], '-').Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
+                    line.TrimStart(HeaderCharacter[0], '-').Split(new char[] { ManifestSplitterChar }, StringSplitOptions.RemoveEmptyEntries);
                 // Malformed header lines are skipped rather than treated as errors.
                 if (headerArray.Length != 2)
                 {
-                    s = textReader.ReadLine();
+                    line = textReader.ReadLine();
                     continue;
                 }
                 switch (headerArray[0])
@@ -507,7 +506,7 @@ namespace PublishingManager6
                             Revision = revision;
                         }
                         break;
-                    case VisionHeader:
+                    case VersionHeader:
                         Version = headerArray[1];
                         break;
                     case SourceHeader:
@@ -545,11 +544,11 @@ namespace PublishingManager6
                         break;
                 }
 
-                s = textReader.ReadLine();
+                line = textReader.ReadLine();
 
             }
 
-            return s;
+            return line;
         }
 
         private void ReadManifestTask(string task, string value)
@@ -844,28 +843,25 @@ namespace PublishingManager6
                 extensionList.Add(ApplicationParameters.EmailCompleteFilePrefix);
             }
 
-            string extention;
             string confirmationFile;
             bool exist;
             // Every confirmation file is checked before any deletion, so a missing one leaves
             // everything in place.
-            foreach (string extensionTemp in extensionList)
+            foreach (string extension in extensionList)
             {
-                extention = extensionTemp;
-                confirmationFile = record.GetExtensionFilePath(extention);
+                confirmationFile = record.GetExtensionFilePath(extension);
                 exist = File.Exists(confirmationFile);
                 if (!exist)
                 {
-                    warningMessage = "File not fully processed (" + record.GetExtensionFilePath(extention) + ")";
+                    warningMessage = "File not fully processed (" + record.GetExtensionFilePath(extension) + ")";
                     return false;
                 }
             }
             try
             {
-                foreach (string extensionTemp in extensionList)
+                foreach (string extension in extensionList)
                 {
-                    extention = extensionTemp;
-                    confirmationFile = record.GetExtensionFilePath(extention);
+                    confirmationFile = record.GetExtensionFilePath(extension);
                     // If a deletion throws partway through, confirmation files already deleted
                     // stay deleted while the document remains.
                     File.Delete(confirmationFile);
@@ -927,16 +923,16 @@ namespace PublishingManager6
             // EmailSetup
             string smtp = "SMTP server is not set";
             string emailAccount = "Email account is not set";
-            string smtpTest = SetupManager.SetupHelper.Load<string, Settings>(Settings.SMTP);
-            string emailAccountTest = SetupManager.SetupHelper.Load<string, Settings>(Settings.EmailAddress);
+            string smtpSetting = SetupManager.SetupHelper.Load<string, Settings>(Settings.SMTP);
+            string emailAccountSetting = SetupManager.SetupHelper.Load<string, Settings>(Settings.EmailAddress);
 
-            if (!string.IsNullOrEmpty(smtpTest))
+            if (!string.IsNullOrEmpty(smtpSetting))
             {
-                smtp = smtpTest;
+                smtp = smtpSetting;
             }
-            if (!string.IsNullOrEmpty(emailAccountTest))
+            if (!string.IsNullOrEmpty(emailAccountSetting))
             {
-                emailAccount = emailAccountTest;
+                emailAccount = emailAccountSetting;
             }
 
             Log.WriteMessage(ApplicationConstant.SMTPLabel, smtp, true);

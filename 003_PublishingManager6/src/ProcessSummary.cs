@@ -105,12 +105,12 @@ namespace PublishingManager6
         /// <param name="outcome">The outcome of the last file processed.</param>
         public void Increment(ProcessOutcome outcome)
         {
-            ArrayManager<ProcessOutcome, int> Z = Counter;
+            ArrayManager<ProcessOutcome, int> counter = Counter;
             // Calls once pending reaches zero are ignored, so the tallies never exceed the
             // initialized count.
             if (_Pending > 0)
             {
-                Z[outcome]++;
+                counter[outcome]++;
                 _Pending--;
                 _Processed++;
             }
@@ -123,9 +123,9 @@ namespace PublishingManager6
         {
             // This is the processed count; e.g. Initialize(10) followed by four increments passes
             // 4 and 10.
-            decimal D = MathTool.PercentCompleted(Total - _Pending, Total);
+            decimal percent = MathTool.PercentCompleted(Total - _Pending, Total);
             // Halves round to the even neighbour.
-            return System.Convert.ToInt32(D);
+            return System.Convert.ToInt32(percent);
         }
 
         #endregion
@@ -135,10 +135,10 @@ namespace PublishingManager6
         /// </summary>
         public void SkipRemaining()
         {
-            ArrayManager<ProcessOutcome, int> Z = Counter;
+            ArrayManager<ProcessOutcome, int> counter = Counter;
             // Skipped items are not added to Processed, so afterwards Total equals Processed and
             // the percentage is taken against that.
-            Z[ProcessOutcome.Skipped] = Z[ProcessOutcome.Skipped] + _Pending;
+            counter[ProcessOutcome.Skipped] = counter[ProcessOutcome.Skipped] + _Pending;
             _Pending = 0;
         }
     }

@@ -128,7 +128,7 @@ namespace PublishingManager6
             {
                 if (this._SaveCommand == null)
                 {
-                    this._SaveCommand = new RelayCommand(new Action<object>(this.Save));
+                    this._SaveCommand = new RelayCommand(this.Save);
                 }
 
                 return this._SaveCommand;
@@ -163,7 +163,7 @@ namespace PublishingManager6
             {
                 if (this._CancelCommand == null)
                 {
-                    this._CancelCommand = new RelayCommand(new Action<object>(this.Cancel));
+                    this._CancelCommand = new RelayCommand(this.Cancel);
                 }
 
                 return this._CancelCommand;

@@ -127,7 +127,7 @@ namespace PublishingManager6
             {
                 if (_PMW == null)
                 {
-                    // The PMW task reads the same records as Hero and Email, through 001's
+                    // The PMW task reads the same records as Hero and Email, through PM7's
                     // manifest.
                     _PMW = new PMWService();
                     _PMW.Manifest = new PM7.Core.Manifest();
@@ -260,8 +260,7 @@ namespace PublishingManager6
         async Task<bool> ReadManifestAsync()
         {
             Tasks.Add(ManifestViewModel);
-            bool isReaded = await Task.Factory.StartNew(() => Manifest.TryReadManifest());
-            return isReaded;
+            return await Task.Factory.StartNew(() => Manifest.TryReadManifest());
         }
 
         #region Properties binding
@@ -578,9 +577,9 @@ namespace PublishingManager6
             {
                 // The "/select," argument makes Explorer open the log folder with the current log
                 // file highlighted.
-                string str1 = "/select, " + MainLog.GetFullLogPath();
+                string arguments = "/select, " + MainLog.GetFullLogPath();
                 // Any failure to start Explorer is swallowed, so this command never throws.
-                System.Diagnostics.Process.Start("explorer.exe", str1);
+                System.Diagnostics.Process.Start("explorer.exe", arguments);
             }
             catch (Exception)
             {
@@ -625,7 +624,7 @@ namespace PublishingManager6
             if (IsProcessRunning())
             {
                 PauseRunningProcess();
-                UserDecision decision = ServiceLocator.GetService<IDialogService>(ServiceLocator.Current).ShowYesNoDialog("Warning", "The process is still running. Are you sure to terminate the program?");
+                UserDecision decision = ServiceLocator.Current.GetService<IDialogService>().ShowYesNoDialog("Warning", "The process is still running. Are you sure to terminate the program?");
                 if (decision == UserDecision.Yes)
                 {
                     await CancelRunningProcess();
@@ -723,8 +722,7 @@ namespace PublishingManager6
 
         async Task<int> RemoveProcessedFileAsync()
         {
-            int removed = await Task.Factory.StartNew<int>(()=>RemoveProcessedFiles());
-            return removed;
+            return await Task.Factory.StartNew<int>(()=>RemoveProcessedFiles());
         }
         #region RemoveProcessClass
         /// <summary>
@@ -835,9 +833,8 @@ namespace PublishingManager6
 
 
             //Check if all file exist..
-            foreach (string ext in extension)
+            foreach (string prefix in extension)
             {
-                string prefix = ext;
                 string filePath = record.GetExtensionFilePath(prefix);
                 bool exist = File.Exists(filePath);
                 if (!exist)
@@ -850,9 +847,8 @@ namespace PublishingManager6
             //If success remove files..
             try
             {
-                foreach (string ext in extension)
+                foreach (string prefix in extension)
                 {
-                    string prefix = ext;
                     string filePath = record.GetExtensionFilePath(prefix);
                     File.Delete(filePath);
                 }

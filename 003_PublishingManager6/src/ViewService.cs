@@ -34,7 +34,7 @@ namespace PublishingManager6
         public void ShowConfirmDialog(string title, string message)
         {
             // The result is ignored, since OK is the only choice offered.
-            MessageBoxResult result = MessageBox.Show(message, title, MessageBoxButton.OK);
+            MessageBox.Show(message, title, MessageBoxButton.OK);
         }
     }
 }

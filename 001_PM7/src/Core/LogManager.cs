@@ -104,11 +104,11 @@ namespace PM7.Core
 		/// Flush after every line so the log on disk is complete up to the last call even if the
 		/// process ends abruptly. Writes after Close are dropped silently instead of throwing.
 		/// </summary>
-		private void Write(TextWriter writer, string context)
+		private void Write(TextWriter writer, string text)
 		{
 			try
 			{
-				writer.WriteLine(context);
+				writer.WriteLine(text);
 				writer.Flush();
 			}
 			catch (ObjectDisposedException) { }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using std = System.Net;
+using System.Net;
 using PublishingManager6;
 using PM7.Core;
 using PM7.Tools;
@@ -108,12 +108,12 @@ namespace Selnorix
             }
         }
 
-        private void Write(TextWriter writer, string context)
+        private void Write(TextWriter writer, string text)
         {
 
             try
             {
-                writer.WriteLine(context);
+                writer.WriteLine(text);
                 writer.Flush();
             }
             catch (ObjectDisposedException)
@@ -190,7 +190,7 @@ namespace Selnorix
 
             WriteMessage("Stack Trace", exception.StackTrace, true);
 
-            std.WebException webException = exception as std.WebException;
+            WebException webException = exception as WebException;
             if (webException != null)
             {
                 WriteWebException(webException);
@@ -199,10 +199,10 @@ namespace Selnorix
             WriteLineBreak(true);
         }
 
-        private void WriteWebException(std.WebException webException)
+        private void WriteWebException(WebException webException)
         {
             
-            std.HttpWebResponse response = webException.Response as std.HttpWebResponse;
+            HttpWebResponse response = webException.Response as HttpWebResponse;
             if (response != null)
             {
                 WriteMessage("HTTP Response Header", response.Headers.ToString(), true);

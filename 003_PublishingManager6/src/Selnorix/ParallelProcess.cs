@@ -33,7 +33,7 @@ namespace Selnorix
         // Properties
 
         // The parent context that the process was started in.
-        internal SynchronizationContext _ParentContext
+        internal SynchronizationContext ParentContext
         {
             get => _SynchronizationContext;
             private set => _SynchronizationContext = value;
@@ -43,7 +43,7 @@ namespace Selnorix
         /// Set from SynchronizationContext.Current in PrepareForRun and cleared in RunSynchronous,
         /// so a process started with no context never pauses, cancels or reports progress.
         /// </summary>
-        internal bool IsSynchronous { get { return (_ParentContext == null); } }
+        internal bool IsSynchronous { get { return (ParentContext == null); } }
 
         /// <summary>
         /// Log manager for the LogProgress object
@@ -283,11 +283,11 @@ namespace Selnorix
             VerifyNotRunning();
 
             // Capture the parent synchronization context
-            _ParentContext = SynchronizationContext.Current;
+            ParentContext = SynchronizationContext.Current;
 
             // If the parent context is null, we have no synchronization context
             // so we can't callback the callers thread
-            if (_ParentContext == null)
+            if (ParentContext == null)
                 method = ParallelProcessMethod.Synchronous;
 
             if (method == ParallelProcessMethod.Default)
@@ -348,10 +348,10 @@ namespace Selnorix
 
         private void RunAsynchronous()
         {
-            RunProcess iep = new RunProcess(RunProtected);
+            RunProcess run = new RunProcess(RunProtected);
             // RunProtected runs on a thread-pool task, and the continuation runs RunCompleted once
             // it finishes.
-            System.Threading.Tasks.Task.Run(() => iep()).ContinueWith(RunAsynchronousEnd);
+            System.Threading.Tasks.Task.Run(() => run()).ContinueWith(RunAsynchronousEnd);
         }
 
         private void RunAsynchronousEnd(IAsyncResult result)
@@ -364,7 +364,7 @@ namespace Selnorix
         /// </summary>
         private void RunSynchronous()
         {
-            _ParentContext = null;
+            ParentContext = null;
 
             // No worries, already have a thread
             try
